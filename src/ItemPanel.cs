@@ -296,7 +296,7 @@ public class ItemPanel : MonoBehaviour
 				// If the stack still exists the same item stays selected.
 				if(item.stackable && pm.itemStackCount.ContainsKey(item.id))
 				{
-					SetHighlightColor(item.index, true);
+					SetHighlightColor(toHighlight, true);
 					ShowActions(item.index);
 				}
 				else
@@ -341,7 +341,7 @@ public class ItemPanel : MonoBehaviour
 
 				if(item.stackable && pm.itemStackCount.ContainsKey(item.id))
 				{
-					SetHighlightColor(toSelect, true);
+					SetHighlightColor(toHighlight, true);
 					ShowActions(toSelect);
 				}
 				else

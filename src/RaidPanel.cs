@@ -63,7 +63,7 @@ public class RaidPanel: MonoBehaviour
 		members = new List<KeyValuePair<int, PartyMember>>();
 		for(int i = 0; i < pm.memberBench.Count; i++)
 		{
-			if(pm.memberBench[i].placement == PartyMember.IN_BENCHED)
+			if(pm.memberBench[i].placement == HeroPlacement.BENCH)
 				members.Add(new KeyValuePair<int, PartyMember>(i, pm.memberBench[i]));
 		}
 		

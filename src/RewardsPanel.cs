@@ -254,7 +254,7 @@ public class RewardsPanel: MonoBehaviour
 		for(var i = 0; i < count; i++)
 		{
 			if(rewards != null && rewards.ContainsKey("Exp"))
-				heroes[i].Animate(rewards["Exp"]);
+				heroes[i].Animate(rewards["Exp"], null);
 		}
 
 		for(var i = count; i < heroes.Count; i++)

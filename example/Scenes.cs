@@ -1,0 +1,63 @@
+// The host's part: the two scenes Unity would load, and the one table of scene and prefab data the game
+// cannot run without. Everything else in them is a placeholder (see stubs/UnityEngine/Host.cs).
+using PathologicalGames;
+using StandIn;
+using UnityEngine;
+
+public static class Scenes
+{
+	public const string Title = "TitleScene", Main = "TestSceneLandscape";
+
+	/// <summary>Map pins in order, with the mission ids of src/Resources/InputFiles/Missions.csv.</summary>
+	static readonly string[] missionPins = { "M1", "M2" };
+
+	static bool registered;
+
+	public static void Register()
+	{
+		if(registered)
+			return;
+		registered = true;
+		// The scene table.
+		Host.ListSize("PartyView.members", 5);
+		Host.ListSize("ScrollableMap.pins", missionPins.Length);
+		Host.Configure<GameManager>(gm => gm.lansdscape = true);
+		PoolManager.onPrefabCreated = (pool, prefab) =>
+		{
+			if(pool == "Effects")
+				prefab.AddComponent<SpineAnimHandler>().poolName = pool;
+		};
+
+		Host.RegisterScene(Title, () =>
+		{
+			new GameObject("Main Camera").AddComponent<Camera>();
+			Host.Placeholder("Title").AddComponent<TitleScene>();
+		});
+		Host.RegisterScene(Main, () =>
+		{
+			new GameObject("Main Camera").AddComponent<Camera>();
+			new GameObject("SpineUICamera").AddComponent<Camera>();
+			var ui = Host.Placeholder("UI Root");
+			ui.AddComponent<Camera>();
+			ui.AddComponent<UICamera>();
+			Host.Placeholder("GameManager").AddComponent<GameManager>();
+			var map = Host.Placeholder("Map").AddComponent<ScrollableMap>();
+			for(int i = 0; i < missionPins.Length; i++)
+			{
+				map.pins[i].missionId = missionPins[i];
+				map.pins[i].name = "Pin " + missionPins[i];
+			}
+			Host.Placeholder("EnergyBar", ui.transform).AddComponent<EnergyBar>();
+		});
+	}
+
+	/// <summary>Loads the title scene and runs frames until the main scene has started.</summary>
+	public static void Start()
+	{
+		Register();
+		Host.LoadScene(Title);
+		for(int i = 0; i < 600 && (GameManager.FindObjectOfType<GameManager>() == null || !GameManager.Instance.started); i++)
+			Host.Frame();
+		Host.Run(1);
+	}
+}
