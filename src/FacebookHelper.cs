@@ -1,9 +1,7 @@
-using UnityEngine;
 using Facebook.Unity.Example;
 
 /// <summary>
-/// Facebook sign-in for cloud saves. A player who signs in is flagged (HasFB) so that the next start logs
-/// in through Facebook.
+/// Facebook sign-in for cloud saves.
 /// </summary>
 public class FacebookHelper : Singleton<FacebookHelper> {
 
@@ -11,8 +9,6 @@ public class FacebookHelper : Singleton<FacebookHelper> {
 
 	public void Init(VoidDelegate onInitialized) {
 		userId = FacebookSignIn.UserId;
-		if (IsLoggedIn())
-			PlayerPrefs.SetString("HasFB", "true");
 		onInitialized();
 	}
 
