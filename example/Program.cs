@@ -3,6 +3,7 @@ using System;
 using System.Globalization;
 using StandIn;
 
+Host.realTime = true;
 Scenes.Start();
 Console.WriteLine(Host.Dump());
 string line;

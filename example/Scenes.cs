@@ -21,22 +21,26 @@ public static class Scenes
 		// The scene table.
 		Host.ListSize("PartyView.members", 5);
 		Host.ListSize("ScrollableMap.pins", missionPins.Length);
+		Host.ListSize("AchievementEntry.goalIcons", 3);
 		Host.Configure<GameManager>(gm => gm.lansdscape = true);
 		PoolManager.onPrefabCreated = (pool, prefab) =>
 		{
-			if(pool == "Effects")
-				prefab.AddComponent<SpineAnimHandler>().poolName = pool;
+			if(pool != "Effects")
+				return;
+			var handler = prefab.AddComponent<SpineAnimHandler>();
+			handler.poolName = pool;
+			handler.animationName = "animation";
 		};
 
 		Host.RegisterScene(Title, () =>
 		{
-			new GameObject("Main Camera").AddComponent<Camera>();
+			new GameObject { name = "Main Camera" }.AddComponent<Camera>();
 			Host.Placeholder("Title").AddComponent<TitleScene>();
 		});
 		Host.RegisterScene(Main, () =>
 		{
-			new GameObject("Main Camera").AddComponent<Camera>();
-			new GameObject("SpineUICamera").AddComponent<Camera>();
+			new GameObject { name = "Main Camera" }.AddComponent<Camera>();
+			new GameObject { name = "SpineUICamera" }.AddComponent<Camera>();
 			var ui = Host.Placeholder("UI Root");
 			ui.AddComponent<Camera>();
 			ui.AddComponent<UICamera>();

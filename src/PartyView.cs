@@ -414,6 +414,7 @@ public class PartyView : MonoBehaviour {
 		LootData ld = new LootData();
 		ld.name = reward.Key;
 		ld.count = reward.Value;
+		ld.tier = tier;
 		ld.encounter = encounter;
 		InventoryItem item = Singleton<ItemFactory>.Instance.GetItem(reward.Key);
 		if(item == null)

@@ -1,0 +1,1 @@
+public enum HeroPlacement { PARTY, BENCH, RAID }

@@ -1,0 +1,1 @@
+public enum UISide { LEFT, MID, RIGHT }
