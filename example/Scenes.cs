@@ -20,6 +20,10 @@ public static class Scenes
 		registered = true;
 		// The scene table.
 		Host.ListSize("PartyView.members", 5);
+		Host.ListSize("PartyView.skillButtons", 5);
+		Host.ListSize("PartyView.partyButtons", 5);
+		Host.ListSize("PartyView.partyButtonLabels", 5);
+		Host.ListSize("MonsterView.monsters", 5);
 		Host.ListSize("ScrollableMap.pins", missionPins.Length);
 		Host.ListSize("AchievementEntry.goalIcons", 3);
 		Host.Configure<GameManager>(gm => gm.lansdscape = true);

@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using System.Linq;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts the game as the example does, on a fresh data folder, and taps through it.</summary>
+public static class Play
+{
+	public static string dataDir;
+
+	/// <summary>A new install: empty save folder, the title scene, then the main scene.</summary>
+	public static void NewGame(string deviceId = "test-device")
+	{
+		dataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		Restart(deviceId);
+	}
+
+	/// <summary>Quits (the game saves) and starts again on the same save folder.</summary>
+	public static void Restart(string deviceId = "test-device")
+	{
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+		Environment.SetEnvironmentVariable("GAME_DEVICE_ID", deviceId);
+		Host.Reset();
+		Scenes.Start();
+	}
+
+	public static GameManager Game { get { return GameManager.Instance; } }
+
+	public static void Tap(string name) { Assert.True(Host.Tap(name), "nothing active named " + name + "\n" + Host.Dump()); }
+
+	public static void Wait(float seconds) { Host.Run(seconds); }
+
+	public static string Screen { get { return Host.Dump(); } }
+
+	/// <summary>Caught exceptions and logged errors so far (the engine logs them and goes on, as Unity does).</summary>
+	public static void NoErrors() { Assert.True(Host.errors.Count == 0, string.Join("\n", Host.errors)); }
+}
