@@ -46,10 +46,12 @@ public static class Scenes
 			new GameObject { name = "Main Camera" }.AddComponent<Camera>();
 			new GameObject { name = "SpineUICamera" }.AddComponent<Camera>();
 			var ui = Host.Placeholder("UI Root");
-			ui.AddComponent<Camera>();
-			ui.AddComponent<UICamera>();
-			Host.Placeholder("GameManager").AddComponent<GameManager>();
-			var map = Host.Placeholder("Map").AddComponent<ScrollableMap>();
+			var uiCamera = Host.Placeholder("Camera", ui.transform);
+			uiCamera.AddComponent<Camera>();
+			uiCamera.AddComponent<UICamera>();
+			var vm = Host.Placeholder("GameManager").AddComponent<GameManager>().viewManager;
+			Host.backdrop = vm.tapArea.gameObject;
+			var map = vm.map;
 			for(int i = 0; i < missionPins.Length; i++)
 			{
 				map.pins[i].missionId = missionPins[i];

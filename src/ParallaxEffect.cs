@@ -14,8 +14,8 @@ public class ParallaxEffect : MonoBehaviour
 	public bool loop = true;
 	[HideInInspector]
 	public bool paused;
-	[HideInInspector]
-	public LayerHandler layerHandler;
+	// The LayerHandler that spawned this decoration.
+	public LayerHandler layerHandler { get; set; }
 
 	private BackgroundManager bgManager;
 	private float lastTime;

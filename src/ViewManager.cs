@@ -208,6 +208,7 @@ public class ViewManager : MonoBehaviour {
 	#region Views
 	public void ShowBattleView() {
 		wallpaper.SetActive(false);
+		NGUITools.SetActiveSelf(tapArea.gameObject, true);
 		HideMissionsPanel();
 	}
 
@@ -216,6 +217,7 @@ public class ViewManager : MonoBehaviour {
 	/// </summary>
 	public void ShowMissionView() {
 		wallpaper.SetActive(true);
+		NGUITools.SetActiveSelf(tapArea.gameObject, false);
 		NGUITools.SetActiveSelf(map.gameObject, true);
 		NGUITools.SetActiveSelf(map.missionPanel.gameObject, false);
 	}
