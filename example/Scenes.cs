@@ -26,6 +26,8 @@ public static class Scenes
 		Host.ListSize("MonsterView.monsters", 5);
 		Host.ListSize("ScrollableMap.pins", missionPins.Length);
 		Host.ListSize("AchievementEntry.goalIcons", 3);
+		Host.ListSize("HeroProfilePanel.equipButtons", 3);
+		Host.ListSize("Tooltip.labels", 3);
 		Host.Configure<GameManager>(gm => gm.lansdscape = true);
 		PoolManager.onPrefabCreated = (pool, prefab) =>
 		{
