@@ -153,9 +153,8 @@ public class HeroProfilePanel : MonoBehaviour
         })
         .OnComplete(() => 
         {
-            // Levels up only when exp exactly equals the cost; exp above the cost does not trigger
-            // it here.
-            if(member.levelExp == levelCost)
+            // Levels up once the exp reaches the cost.
+            if(member.levelExp >= levelCost)
             {
                 member.LevelUp();
                 UpdateStats();
