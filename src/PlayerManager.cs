@@ -176,8 +176,8 @@ public class PlayerManager
 
 	#region Items
 	/// <summary>
-	/// An artifact is listed in artifacts as well and its effect applied. A fresh one, at level 0,
-	/// first gets its values scaled by its tier and encounter.
+	/// An artifact is listed in artifacts as well and its effect applied. Its values are first
+	/// scaled by its tier and encounter, then once per level (a loaded one holds only its level).
 	/// </summary>
 	public void AddItem(InventoryItem item) {
 		if (item.stackable && itemStackCount.ContainsKey(item.id)) {
@@ -192,8 +192,10 @@ public class PlayerManager
 
 		if (item is Artifact) {
 			Artifact artifact = (Artifact)item;
-			if (artifact.level == 0)
+			int level = artifact.level;
+			for (artifact.level = 0; artifact.level <= level; artifact.level++)
 				artifact.UpdateValues();
+			artifact.level = level;
 			artifacts.Add(artifact);
 			artifact.ResolveRoutine();
 		}
