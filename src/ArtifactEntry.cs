@@ -30,6 +30,7 @@ public class ArtifactEntry : MonoBehaviour
                     // The cost is read before LevelUp, so the price paid is the pre-upgrade cost.
                     Singleton<GameManager>.Instance.playerManager.UseResource("Gold", this.artifact.cost);
                     artifact.LevelUp();
+                    descLabel.text = artifact.description;
                     RefreshButton();
                 }
             };
