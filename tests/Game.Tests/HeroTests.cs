@@ -1,0 +1,233 @@
+using System.Linq;
+using System.Reflection;
+using StandIn;
+using Xunit;
+
+/// <summary>Heroes (grid, bench, profile, equip, evolve), summons (runes, crystal) and artifacts.</summary>
+public class HeroTests
+{
+	static PlayerManager Pm { get { return Play.Game.playerManager; } }
+	static PartyManager Party { get { return Play.Game.partyManager; } }
+
+	static void Give(string id, int count = 1)
+	{
+		for(int i = 0; i < count; i++)
+			Pm.AddItem(ItemFactory.Instance.GetItem(id));
+	}
+
+	/// <summary>A tap, then a frame for a panel it opens to start.</summary>
+	static void Tap(string name)
+	{
+		Play.Tap(name);
+		Play.Wait(0.04f);
+	}
+
+	static PartyMember Hero(string name)
+	{
+		Party.AddMemberToBench(PartyFactory.Instance.GetPartyMember(name));
+		return Party.memberBench.Last();
+	}
+
+	/// <summary>25 taps shatter the crystal; the explosion lasts 5 s.</summary>
+	static void BreakCrystal()
+	{
+		for(int i = 0; i < 25; i++)
+			Play.Tap("crystalPrefab(Clone)");
+		Play.Wait(6);
+	}
+
+	/// <summary>MathUtil's shared bonuses outlive a game in this process; a new process starts without them.</summary>
+	static void ClearBonuses()
+	{
+		foreach(FieldInfo field in typeof(MathUtil).GetFields(BindingFlags.Public | BindingFlags.Static))
+			field.SetValue(null, 0f);
+	}
+
+	static void NewGame()
+	{
+		ClearBonuses();
+		Play.NewGame();
+	}
+
+	[Fact]
+	public void SummonGivesANewHeroThenExpForTheSameHero()
+	{
+		NewGame();
+		Give("RUNE_HOPPING_CROW", 4);
+		Tap("summonButton");
+		Tap("SummonPanel(Clone)/tributeEntry/button");
+		Assert.Contains("CrystalPanel(Clone)/breakLabel: Tap the crystal to break it!", Play.Screen);
+		BreakCrystal();
+		Assert.Contains("HeroProfilePanel(Clone)/nameValue: Hopping Crow", Play.Screen);
+		Assert.Equal(HeroPlacement.BENCH, Party.memberBench.Single().placement);
+		Assert.Equal(2, Pm.GetItemCount("RUNE_HOPPING_CROW"));
+
+		Tap("confirmButton");
+		Assert.Contains("SummonPanel(Clone)/tributeEntry/requirements0/Count:   2 / 2", Play.Screen);
+		Tap("SummonPanel(Clone)/tributeEntry/button");
+		BreakCrystal();
+		Play.Wait(2.5f);
+		Assert.Single(Party.memberBench);
+		Assert.Contains("HeroProfilePanel(Clone)/levelValue: Level 2", Play.Screen);
+		Assert.Equal(0, Pm.GetItemCount("RUNE_HOPPING_CROW"));
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void SummonNeedsRunesSpendsOnlyOnBreakAndExpOverTheCostLevelsUp()
+	{
+		NewGame();
+		Give("RUNE_STEROPES", 14);
+		Tap("summonButton");
+		Tap("grid/tributeEntry(Clone)/button");
+		Assert.DoesNotContain("CrystalPanel", Play.Screen);
+
+		Give("RUNE_HOPPING_CROW", 4);
+		Tap("closeButton");
+		Tap("summonButton");
+		Tap("SummonPanel(Clone)/tributeEntry/button");
+		Tap("closeButton");
+		Play.Wait(6);
+		Assert.Contains("SummonPanel", Play.Screen);
+		Assert.Equal(4, Pm.GetItemCount("RUNE_HOPPING_CROW"));
+		Assert.Empty(Party.memberBench);
+
+		Hero("Hopping Crow").AddExp(30);
+		Tap("SummonPanel(Clone)/tributeEntry/button");
+		BreakCrystal();
+		Play.Wait(2.5f);
+		PartyMember crow = Party.memberBench.Single();
+		Assert.Equal(2, crow.level);
+		Assert.Equal(30, crow.levelExp);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void ProfileEquipsFromThePopupThenEvolves()
+	{
+		NewGame();
+		Hero("Hopping Crow");
+		Give("EQUIP_SWORD");
+		Give("EQUIP_SWORD+");
+		Give("EQUIP_MAIL");
+		Give("EQUIP_RING");
+		Tap("summonButton2");
+		Assert.Contains("HeroGridPanel(Clone)/heroName: Hopping Crow", Play.Screen);
+		Tap("partyButton");
+		Tap("selection0/viewButton");
+		Assert.Contains("HeroProfilePanel(Clone)/damageValue: 3", Play.Screen);
+
+		Tap("equipButtons0");
+		Tap("gridButtons0(Clone)");
+		Tap("useButton");
+		Assert.Contains("HeroProfilePanel(Clone)/damageValue: 8", Play.Screen);
+		Assert.Equal(0, Pm.GetItemCount("EQUIP_SWORD+"));
+		Assert.Equal(1, Pm.GetItemCount("EQUIP_SWORD"));
+
+		Tap("evolveButton");
+		Assert.DoesNotContain("CrystalPanel", Play.Screen);
+		Tap("equipButtons1");
+		Tap("useButton");
+		Tap("equipButtons2");
+		Tap("useButton");
+		Assert.Contains("HeroProfilePanel(Clone)/hpValue: 30", Play.Screen);
+		Tap("evolveButton");
+		BreakCrystal();
+		Assert.Contains("HeroProfilePanel(Clone)/nameValue: Screaming Eagle", Play.Screen);
+		Assert.Equal("Screaming Eagle", Party.memberBench.Single().name);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void EquipPopupListsOnlyFittingItemsAndBenchPages()
+	{
+		NewGame();
+		foreach(string name in new[] { "Novisse", "Wadjet", "Spring Sentry", "Steropes", "Big Bear" })
+			Hero(name);
+		Give("EQUIP_SWORD");
+		Tap("partyButton");
+		Tap("nextButton");
+		Assert.Contains("selection0/heroName: Big Bear", Play.Screen);
+		Assert.DoesNotContain("Novisse", Play.Screen);
+		Tap("selection0/viewButton");
+
+		Tap("equipButtons1");
+		Assert.Contains("itemPopupPrefab(Clone)/emptyLabel: No equipment fits this slot.", Play.Screen);
+		Tap("useButton");
+		Tap("closeButton");
+		Tap("equipButtons0");
+		Assert.Contains("emptyLabel: No equipment fits this slot.", Play.Screen);
+		Assert.Equal(1, Pm.GetItemCount("EQUIP_SWORD"));
+		Assert.Null(Party.memberBench.Last().equipments[0]);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void ArtifactUpgradeSpendsGoldAndRaisesTheEffect()
+	{
+		NewGame();
+		try
+		{
+			Hero("Novisse");
+			Give("ARTIFACT_SWORD_GLYPH");
+			PartyDpsArtifact glyph = (PartyDpsArtifact)Pm.artifacts.Single();
+			float first = glyph.addDps;
+			Assert.InRange(first, 2 * 0.75f, 2 * 1.25f * 1.01f);
+			Pm.AddResource("Gold", 10);
+			int cost = glyph.cost;
+			Tap("artifactsButton");
+			Assert.Contains("entries0/upgradeButton: Upgrade (" + cost + ")", Play.Screen);
+			Tap("upgradeButton");
+			Assert.Equal(10 - cost, Pm.GetResourceCount("Gold"));
+			Assert.Equal(1, glyph.level);
+			Assert.Equal(first * 1.5f, glyph.addDps, 3);
+			Assert.Equal(glyph.addDps, MathUtil.addDps, 3);
+			Assert.Contains("entries0/descLabel: +" + MathUtil.GetNumericString(glyph.addDps) + " party dps.", Play.Screen);
+			Assert.Contains("entries0/upgradeButton: Upgrade (" + cost * 2 + ")", Play.Screen);
+			Tap("summonButton2");
+			Assert.Contains("HeroGridPanel(Clone)/battleValue: " + MathUtil.GetNumericString(4 + glyph.addDps), Play.Screen);
+			Play.NoErrors();
+		}
+		finally { ClearBonuses(); }
+	}
+
+	[Fact]
+	public void ArtifactRulesGoldShortEffectsAndRestart()
+	{
+		NewGame();
+		try
+		{
+			PartyMember crow = Hero("Hopping Crow");
+			Give("ARTIFACT_HEART_GLYPH");
+			PartyHpArtifact heart = (PartyHpArtifact)Pm.artifacts.Single();
+			Assert.Equal(20 + heart.addHp, crow.maxHp, 3);
+			Tap("artifactsButton");
+			Tap("upgradeButton");
+			Assert.Equal(0, heart.level);
+			Assert.Equal(0, Pm.GetResourceCount("Gold"));
+
+			Give("ARTIFACT_WEALTH_GLYPH");
+			ResourceArtifact wealth = (ResourceArtifact)Pm.artifacts.Last();
+			Pm.AddResource("Gold", 100);
+			Assert.Equal(100 * (1 + wealth.resourceMultiplier), Pm.GetResourceCount("Gold"), 2);
+
+			Give("ARTIFACT_QUICKEN_GLYPH");
+			Party.PrepareForCombat(crow);
+			Assert.Equal(crow.attackSpeed * (1 - MathUtil.speedReduction), crow.attackTimer.GetDuration(), 3);
+			Assert.True(MathUtil.speedReduction > 0);
+
+			Tap("artifactsButton");
+			Tap("ArtifactsPanel(Clone)/entries0/upgradeButton");
+			Assert.Equal(1, heart.level);
+			Host.Quit();
+			ClearBonuses();
+			Play.Restart();
+			heart = (PartyHpArtifact)Pm.artifacts.First();
+			Assert.Equal(1, heart.level);
+			Assert.InRange(heart.addHp, 5 * 0.75f * 1.5f, 5 * 1.25f * 1.01f * 1.5f);
+			Assert.Equal(20 + heart.addHp, Party.memberBench.Single().maxHp, 3);
+			Play.NoErrors();
+		}
+		finally { ClearBonuses(); }
+	}
+}
