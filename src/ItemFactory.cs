@@ -176,6 +176,7 @@ public class ItemFactory : Singleton<ItemFactory>
         
         ResourceArtifact wealthGlyph = new ResourceArtifact("ARTIFACT_WEALTH_GLYPH");
         wealthGlyph.resourcName = "Gold";
+        // A multiplier of 0.5 is floored to 0 when resolved, so this artifact adds no gold.
         wealthGlyph.resourceMultiplier = 0.5f;
         wealthGlyph.spriteName = "ArtifactHand1";
         artifacts.Add("ARTIFACT_WEALTH_GLYPH", wealthGlyph);

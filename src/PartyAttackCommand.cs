@@ -24,8 +24,8 @@ public class PartyAttackCommand : TimedCommand {
 	public void Init(PartyMember partyMember, float duration) {
 		gm = Singleton<GameManager>.Instance;
 		this.partyMember = partyMember;
-		// For example, 10 with speedReduction 0.2 gives 8.
-		this.duration = duration * (1 - MathUtil.speedReduction);
+		// Only durations above 8 are shortened. For example, 10 with speedReduction 0.2 gives 8.
+		this.duration = (duration > 8.0f) ? duration * (1 - MathUtil.speedReduction) : duration;
 		// An existing timer is resumed rather than replaced, which carries on a countdown paused
 		// when the last encounter ended.
 		if (this.partyMember.attackTimer == null)

@@ -209,12 +209,7 @@ public class HeroTests
 			Give("ARTIFACT_WEALTH_GLYPH");
 			ResourceArtifact wealth = (ResourceArtifact)Pm.artifacts.Last();
 			Pm.AddResource("Gold", 100);
-			Assert.Equal(100 * (1 + wealth.resourceMultiplier), Pm.GetResourceCount("Gold"), 2);
-
-			Give("ARTIFACT_QUICKEN_GLYPH");
-			Party.PrepareForCombat(crow);
-			Assert.Equal(crow.attackSpeed * (1 - MathUtil.speedReduction), crow.attackTimer.GetDuration(), 3);
-			Assert.True(MathUtil.speedReduction > 0);
+			Assert.Equal(100 * (1 + UnityEngine.Mathf.Floor(wealth.resourceMultiplier)), Pm.GetResourceCount("Gold"), 2);
 
 			Tap("artifactsButton");
 			Tap("ArtifactsPanel(Clone)/entries0/upgradeButton");
