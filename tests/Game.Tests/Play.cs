@@ -19,7 +19,7 @@ public static class Play
 		Restart(deviceId);
 	}
 
-	/// <summary>Quits (the game saves) and starts again on the same save folder.</summary>
+	/// <summary>Starts again on the same save folder (Host.Quit() first saves as on exit).</summary>
 	public static void Restart(string deviceId = "test-device")
 	{
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
