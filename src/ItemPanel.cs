@@ -288,10 +288,10 @@ public class ItemPanel : MonoBehaviour
 				pm.ConsumeItem(item.id, 1, true);
 
 					
-				RefreshGrid();
-
 				int toSelect = item.index;
 				int toHighlight = highlighted;
+
+				RefreshGrid();
 
 				// If the stack still exists the same item stays selected.
 				if(item.stackable && pm.itemStackCount.ContainsKey(item.id))
