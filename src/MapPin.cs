@@ -128,7 +128,6 @@ public class MapPin : MonoBehaviour
 					raidUpdated = false;
 					Destroy(raidMarker);
 					RaidManager.Instance.EndRaid(missionId);
-					return;
 				}
 				else
 				{
