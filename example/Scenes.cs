@@ -26,6 +26,9 @@ public static class Scenes
 		Host.ListSize("MonsterView.monsters", 5);
 		Host.ListSize("ScrollableMap.pins", missionPins.Length);
 		Host.ListSize("AchievementEntry.goalIcons", 3);
+		Host.ListSize("BuyGoldPanel.buyButtons", 4);
+		Host.ListSize("BuyGoldPanel.countLabels", 4);
+		Host.ListSize("BuyGoldPanel.goldLabels", 4);
 		Host.Configure<GameManager>(gm => gm.lansdscape = true);
 		PoolManager.onPrefabCreated = (pool, prefab) =>
 		{

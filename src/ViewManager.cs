@@ -174,7 +174,7 @@ public class ViewManager : MonoBehaviour {
 	public void ShowGridPanel() { ShowPanel("HeroGridPanel"); }
 	public void ShowHeroPanel() { ShowPanel("HeroSelectPanel"); }
 	public void ShowItemPanel() { ShowPanel("ItemPanel"); }
-	public void ShowSummonPanel() { ShowPanel("SummonPanel"); }
+	public void ShowSummonPanel() { ShowPanel("SummonPanel").GetComponent<SummonPanel>().InitBuyButton(); }
 
 	public void ShowBuyGoldPanel() {
 		ShowPanel("BuyGoldPanel").GetComponent<BuyGoldPanel>().InitCloseButton();
