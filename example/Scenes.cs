@@ -28,6 +28,9 @@ public static class Scenes
 		Host.ListSize("AchievementEntry.goalIcons", 3);
 		Host.ListSize("HeroProfilePanel.equipButtons", 3);
 		Host.ListSize("Tooltip.labels", 3);
+		Host.ListSize("BuyGoldPanel.buyButtons", 4);
+		Host.ListSize("BuyGoldPanel.countLabels", 4);
+		Host.ListSize("BuyGoldPanel.goldLabels", 4);
 		Host.Configure<GameManager>(gm => gm.lansdscape = true);
 		PoolManager.onPrefabCreated = (pool, prefab) =>
 		{
