@@ -326,6 +326,7 @@ public class GameManager : Singleton<GameManager> {
 
     #region Save Management
     public void SaveAsynch() {
+        StartCoroutine(Singleton<SaveManager>.Instance.SaveDataAsynch());
     }
     #endregion
 
