@@ -206,7 +206,14 @@ public class ViewManager : MonoBehaviour {
 	#endregion
 
 	#region Views
+	/// <summary>
+	/// With no mission running there is no battle: the map comes back (e.g. after a failed login).
+	/// </summary>
 	public void ShowBattleView() {
+		if(Singleton<GameManager>.Instance.currentMission == null) {
+			ShowMissionView();
+			return;
+		}
 		wallpaper.SetActive(false);
 		NGUITools.SetActiveSelf(tapArea.gameObject, true);
 		HideMissionsPanel();
