@@ -131,6 +131,7 @@ namespace DG.Tweening
 		static DOTween()
 		{
 			StandIn.Host.OnFrame += Update;
+			StandIn.Host.OnReset += tweens.Clear;
 		}
 
 		/// <summary>A tween that, once started, eases from the getter's value then to end.</summary>

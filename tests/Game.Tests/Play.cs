@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -25,7 +26,22 @@ public static class Play
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
 		Environment.SetEnvironmentVariable("GAME_DEVICE_ID", deviceId);
 		Host.Reset();
+		ResetStatics();
 		Scenes.Start();
+	}
+
+	static System.Collections.Generic.Dictionary<FieldInfo, object> statics;
+
+	/// <summary>A start is a new process: the game's static fields (battleMode, MathUtil's bonuses...) get their first values back.</summary>
+	static void ResetStatics()
+	{
+		var fields = typeof(GameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			.Where(f => !f.IsLiteral && !f.IsInitOnly);
+		if(statics == null)
+			statics = fields.ToDictionary(f => f, f => f.GetValue(null));
+		foreach(var pair in statics)
+			pair.Key.SetValue(null, pair.Value);
 	}
 
 	public static GameManager Game { get { return GameManager.Instance; } }
