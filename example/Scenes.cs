@@ -56,6 +56,7 @@ public static class Scenes
 			uiCamera.AddComponent<UICamera>();
 			var vm = Host.Placeholder("GameManager").AddComponent<GameManager>().viewManager;
 			Host.backdrop = vm.tapArea.gameObject;
+			vm.warningPane.gameObject.SetActive(false);	// shown as the boss nears
 			var map = vm.map;
 			for(int i = 0; i < missionPins.Length; i++)
 			{
