@@ -1,6 +1,7 @@
 // Stand-in for the Spine runtime's skeleton data and animation state (outside library, not served by any
 // registry): plain stand-in. Every skin and animation name is found; an animation lasts 1 s and holds one
-// EventTimeline with a `Punch` event at 0.5 s. AnimationState plays tracks and fires Event and Complete.
+// EventTimeline with a `Punch` event at 0.5 s, except the resting loops idle and walk, which hit nothing.
+// AnimationState plays tracks and fires Event and Complete.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -40,7 +41,7 @@ namespace Spine
 		{
 			this.name = name;
 			Duration = 1;
-			timelines = new List<Timeline> { new EventTimeline(new[] { 0.5f }, new[] { new Event(new EventData("Punch")) }) };
+			timelines = name == "idle" || name == "walk" ? new List<Timeline>() : new List<Timeline> { new EventTimeline(new[] { 0.5f }, new[] { new Event(new EventData("Punch")) }) };
 		}
 	}
 
