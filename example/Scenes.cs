@@ -26,6 +26,7 @@ public static class Scenes
 		Host.ListSize("MonsterView.monsters", 5);
 		Host.ListSize("ScrollableMap.pins", missionPins.Length);
 		Host.ListSize("AchievementEntry.goalIcons", 3);
+		Host.ListSize("RewardsPanel.heroes", 5);
 		Host.Configure<GameManager>(gm => gm.lansdscape = true);
 		PoolManager.onPrefabCreated = (pool, prefab) =>
 		{
@@ -51,6 +52,7 @@ public static class Scenes
 			uiCamera.AddComponent<UICamera>();
 			var vm = Host.Placeholder("GameManager").AddComponent<GameManager>().viewManager;
 			Host.backdrop = vm.tapArea.gameObject;
+			vm.warningPane.gameObject.SetActive(false);
 			var map = vm.map;
 			for(int i = 0; i < missionPins.Length; i++)
 			{
