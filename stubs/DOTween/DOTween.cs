@@ -124,7 +124,7 @@ namespace DG.Tweening
 
 	public static class DOTween
 	{
-		static readonly List<Tween> tweens = new List<Tween>();
+		internal static readonly List<Tween> tweens = new List<Tween>();
 
 		class Settings : IDOTweenInit { }
 

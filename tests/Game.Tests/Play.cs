@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -11,6 +13,7 @@ using Xunit;
 public static class Play
 {
 	public static string dataDir;
+	static Dictionary<FieldInfo, object> statics;
 
 	/// <summary>A new install: empty save folder, the title scene, then the main scene.</summary>
 	public static void NewGame(string deviceId = "test-device")
@@ -25,6 +28,13 @@ public static class Play
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
 		Environment.SetEnvironmentVariable("GAME_DEVICE_ID", deviceId);
 		Host.Reset();
+		// A new process: the game's static fields get back the values they started with.
+		var fields = typeof(GameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)).Where(f => !f.IsLiteral && !f.IsInitOnly);
+		if(statics == null)
+			statics = fields.ToDictionary(f => f, f => f.GetValue(null));
+		foreach(var pair in statics)
+			pair.Key.SetValue(null, pair.Value);
 		Scenes.Start();
 	}
 
