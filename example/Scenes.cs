@@ -31,6 +31,7 @@ public static class Scenes
 		Host.ListSize("BuyGoldPanel.buyButtons", 4);
 		Host.ListSize("BuyGoldPanel.countLabels", 4);
 		Host.ListSize("BuyGoldPanel.goldLabels", 4);
+		Host.ListSize("RewardsPanel.heroes", 5);
 		Host.Configure<GameManager>(gm => gm.lansdscape = true);
 		PoolManager.onPrefabCreated = (pool, prefab) =>
 		{

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -30,7 +31,7 @@ public static class Play
 		Scenes.Start();
 	}
 
-	static System.Collections.Generic.Dictionary<FieldInfo, object> statics;
+	static Dictionary<FieldInfo, object> statics;
 
 	/// <summary>A start is a new process: the game's static fields (battleMode, MathUtil's bonuses...) get their first values back.</summary>
 	static void ResetStatics()
