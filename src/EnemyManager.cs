@@ -244,18 +244,15 @@ public class EnemyManager {
 				AchievementManager.Instance.AddCount( "ACHIEVEMENT_WELL_EXPERIENCED", currentEnemy.boostExp );
 
 				// The kill that clears the encounter rolls its loot; each encounter without loot
-				// since the last drop raises the chance. The boss type is the one whose multiplier
-				// the stage uses.
+				// raises the chance. The boss type is the one whose multiplier the stage uses.
 				if (gm.currentEncounter.IsEliminated ()) {
 					BossEncounter bossType = BossEncounter.NORMAL;
 					foreach (BossEncounter type in System.Enum.GetValues (typeof(BossEncounter)))
 						if (Mission.GetBossHpMultiplier (type) == gm.currentMission.GetBossMultiplier ())
 							bossType = type;
 					gm.currentEncounter.hasLoot = UnityEngine.Random.Range (0f, 1f) < MathUtil.GetLootChance (gm.partyManager.lootMissCount, gm.currentMission.IsLastEnemy (), bossType);
-					if (gm.currentEncounter.hasLoot) {
-						gm.partyManager.lootMissCount = 0;
+					if (gm.currentEncounter.hasLoot)
 						partyView.PlayLootAnim (gm.viewManager.monsterView.monsters [currentEnemy.viewReference].transform.position, (int)gm.currentMission.tier, gm.currentMission.overallCounter);
-					}
 				}
 			}
 		}

@@ -76,7 +76,6 @@ public class MissionTests
 		Party.lootMissCount = 1000;
 		Assert.True(WaitFor(() => Party.loots.Count == 1, 60));
 		Assert.True(WaitFor(() => Play.Game.currentMission.overallCounter == 2, 20));
-		Assert.Equal(0, Party.lootMissCount);
 		var marker = Play.Game.viewManager.locationBar.partyMarker.transform;
 		float x = marker.position.x;
 		Assert.True(WaitFor(() => Play.Game.currentMission.overallCounter == 3, 30));
