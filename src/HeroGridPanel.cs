@@ -465,9 +465,9 @@ public class HeroGridPanel : MonoBehaviour
             viewLabel.text = StringsFactory.Instance.GetString("UI_VIEW");
         }
 
-        // Adding is blocked when the party view is full, when members plus pending summons reach
-        // five, or in a mission when boost can't pay the summon cost.
-        if(pv.IsFull() || pv.memCount + summonCount == 5 || (gm.currentMission != null &&
+        // Adding is blocked for a hero already in the party, when the party view is full, when
+        // members plus pending summons reach five, or in a mission when boost can't pay the summon cost.
+        if(member.placement == HeroPlacement.PARTY || pv.IsFull() || pv.memCount + summonCount == 5 || (gm.currentMission != null &&
            gm.playerManager.boostExp < MathUtil.GetHeroSummonCost(member)))
         {
             addButton.GetComponent<UIButton>().isEnabled = false;
