@@ -27,6 +27,8 @@ public static class Scenes
 		Host.ListSize("ScrollableMap.pins", missionPins.Length);
 		Host.ListSize("AchievementEntry.goalIcons", 3);
 		Host.Configure<GameManager>(gm => gm.lansdscape = true);
+		// The level-up row template sits in the table that its clones join and RefreshEntries walks.
+		Host.Configure<LevelUpPanel>(p => p.entries[0].transform.parent = p.heroTable.transform);
 		PoolManager.onPrefabCreated = (pool, prefab) =>
 		{
 			if(pool != "Effects")

@@ -76,6 +76,7 @@ public class LevelUpPanel : MonoBehaviour
 		if(party.Count == 0)
 		{
 			noMemLabel.text = StringsFactory.Instance.GetString("MSG_NO_MEMBERS");
+			NGUITools.SetActiveSelf(noMemLabel.gameObject, true);
 			NGUITools.SetActiveSelf(heroTable.gameObject, false);
 			return;
 		}
