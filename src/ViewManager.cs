@@ -213,9 +213,11 @@ public class ViewManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Back to the map with no mission details open.
+	/// Back to the map with no mission details open; the mission's window in the right pane
+	/// (hero grid or level-up list, which have no close button there) goes.
 	/// </summary>
 	public void ShowMissionView() {
+		EmptyRightPane();
 		wallpaper.SetActive(true);
 		NGUITools.SetActiveSelf(tapArea.gameObject, false);
 		NGUITools.SetActiveSelf(map.gameObject, true);
