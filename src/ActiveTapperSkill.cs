@@ -11,7 +11,7 @@ public class ActiveTapperSkill : PlayerSkill
 	
 	public ActiveTapperSkill()
 	{
-		tapArea = Object.FindObjectOfType<TapArea>();
+		tapArea = GameManager.Instance.viewManager.tapArea;
 	}
 	
 	public override void Update ()
