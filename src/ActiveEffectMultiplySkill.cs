@@ -52,8 +52,8 @@ public class ActiveEffectMultiplySkill : PlayerSkill
 	}
 
 	/// <summary>
-	/// Only subtracts its own contribution; if another skill already consumed and zeroed
-	/// nextMultiplier, this makes it negative-adjusted by that amount.
+	/// Only subtracts its own contribution, and no more than is still pending, so an empower
+	/// another skill already consumed leaves nextMultiplier at zero.
 	/// </summary>
 	public override void Revert ()
 	{
@@ -61,7 +61,7 @@ public class ActiveEffectMultiplySkill : PlayerSkill
 		{
 			effectMode = false;
 			// Takes back what BuffRoutine added, once, guarded by executed.
-			nextMultiplier -= multiplier;
+			nextMultiplier = (nextMultiplier > multiplier) ? nextMultiplier - multiplier : 0f;
 			timer = null;
 			executed = false;
 			
