@@ -1,0 +1,229 @@
+using System;
+using System.Reflection;
+using StandIn;
+using Xunit;
+
+/// <summary>Calling heroes into battle, boosting and removing them, active skills, tutorial prompts.</summary>
+public class PartyTests
+{
+	static PartyManager Party { get { return Play.Game.partyManager; } }
+
+	/// <summary>A new program start: Play's restart keeps the statics an earlier test left.</summary>
+	static void NewGame()
+	{
+		GameManager.battleMode = false;
+		Play.NewGame();
+	}
+
+	static PartyMember Bench(string name)
+	{
+		PartyMember member = PartyFactory.Instance.GetPartyMember(name);
+		Party.AddMemberToBench(member);
+		return member;
+	}
+
+	/// <summary>Starts M1 with boost exp to spend and the hero grid open.</summary>
+	static void StartMission(float boost)
+	{
+		Play.Tap("Pin M1");
+		Play.Tap("startButton");
+		Play.Wait(1);
+		Play.Game.playerManager.AddBoost(boost);
+		Open("partyButtons0");
+	}
+
+	/// <summary>Taps a button that opens a panel and lets the panel start.</summary>
+	static void Open(string button)
+	{
+		Play.Tap(button);
+		Play.Wait(0.1f);
+	}
+
+	/// <summary>Moves the wall clock the game's unscaled timers read (cut-in steps, tap cooldown).</summary>
+	static void Clock(double seconds)
+	{
+		FieldInfo start = typeof(GameManager).GetField("gameStartTime", BindingFlags.NonPublic | BindingFlags.Instance);
+		start.SetValue(Play.Game, ((DateTime)start.GetValue(Play.Game)).AddSeconds(-seconds));
+	}
+
+	/// <summary>Runs frames until a fight with living monsters is on.</summary>
+	static void Battle()
+	{
+		for(int i = 0; i < 3000 && !(GameManager.battleMode && Play.Game.currentEncounter != null && !Play.Game.currentEncounter.IsEliminated()); i++)
+			Host.Frame();
+		Assert.True(GameManager.battleMode);
+	}
+
+	/// <summary>Taps a skill button and lets the cut-in play out and the skill land.</summary>
+	static void Skill(int slot)
+	{
+		Play.Tap("skillButtons" + slot + "/button");
+		CutIn();
+	}
+
+	static void CutIn()
+	{
+		for(int i = 0; i < 6; i++)
+		{
+			Clock(1);
+			Play.Wait(0.2f);
+		}
+		Play.Wait(0.6f);
+	}
+
+	[Fact]
+	public void CallBoostAndRemoveAHero()
+	{
+		NewGame();
+		PartyMember crow = Bench("Hopping Crow");
+		StartMission(100);
+		Assert.Contains("HeroGridPanel(Clone)/costLabel: 20", Play.Screen);
+		Play.Tap("addButton");
+		Play.Wait(0.6f);
+		Assert.Equal(HeroPlacement.PARTY, crow.placement);
+		Assert.Equal(80, Play.Game.playerManager.boostExp);
+		Assert.Contains("skillButtons0/skillLabel: Strike", Play.Screen);
+
+		Open("levelUpButton");
+		Play.Tap("boostButton");
+		Assert.Equal(2, crow.boost);
+		Assert.Equal(40, Play.Game.playerManager.boostExp);
+		Assert.Contains("entries0/boost: 90", Play.Screen);
+		Play.Tap("removeButton");
+		// The last boost (priced at boost 1) comes back; the hero leaves with its boost.
+		Assert.Equal(80, Play.Game.playerManager.boostExp);
+		Assert.Empty(Party.members);
+		Assert.Equal(1, crow.boost);
+		Assert.Contains("noMemLabel: No heroes in the party.", Play.Screen);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void CallsAndBoostsAreRefusedWhenTheyCannotBePaid()
+	{
+		NewGame();
+		PartyMember crow = Bench("Hopping Crow");
+		StartMission(19);
+		Play.Tap("addButton");
+		Assert.Empty(Party.members);
+		Assert.Equal(19, Play.Game.playerManager.boostExp);
+
+		Play.Game.playerManager.AddBoost(41);
+		Open("partyButtons0");
+		Play.Tap("addButton");
+		// The called hero shows first in the grid; calling it again is refused.
+		Play.Tap("addButton");
+		Play.Wait(0.6f);
+		Assert.Single(Party.members);
+		Assert.Equal(40, Play.Game.playerManager.boostExp);
+
+		Open("levelUpButton");
+		Play.Tap("boostButton");
+		Play.Tap("boostButton");
+		Assert.Equal(2, crow.boost);
+		Assert.Equal(0, Play.Game.playerManager.boostExp);
+		Play.NoErrors();
+	}
+
+	/// <summary>
+	/// Calls the heroes when the first fight starts: a called hero's first attack waits for its
+	/// attack timer, so the monsters are still whole while its skill is tried.
+	/// </summary>
+	static void CallAtFirstFight(int heroes)
+	{
+		Battle();
+		if(heroes == 1)
+			Play.Tap("addButton");
+		else
+			for(int i = 0; i < heroes; i++)
+			{
+				Play.Tap("gridButtons0(Clone)");
+				Play.Tap("addButton");
+			}
+		Play.Wait(0.6f);
+	}
+
+	[Fact]
+	public void SkillButtonPlaysTheCutInThenStrikesAndCoolsDown()
+	{
+		NewGame();
+		PartyMember crow = Bench("Hopping Crow");
+		StartMission(20);
+		CallAtFirstFight(1);
+		Play.Tap("skillButtons0/button");
+		Assert.Contains("SkillAnimPanel(Clone)/skillLabel: Strike", Play.Screen);
+		CutIn();
+		Assert.DoesNotContain("SkillAnimPanel", Play.Screen);
+		Assert.Contains(": " + MathUtil.GetNumericString(MathUtil.GetSkillDamage(crow)), Play.Screen);
+		Assert.Matches("skillButtons0/label: (59|60) s", Play.Screen);
+		Play.Tap("skillButtons0/button");
+		Assert.DoesNotContain("SkillAnimPanel", Play.Screen);
+
+		Play.Wait(70);
+		Assert.Null(crow.activeSkill.timer);
+		Assert.DoesNotContain("skillButtons0/label", Play.Screen);
+	}
+
+	[Fact]
+	public void AHeldSkillButtonIsNoBattlefieldTap()
+	{
+		NewGame();
+		Bench("Hopping Crow");
+		StartMission(20);
+		CallAtFirstFight(1);
+		UnityEngine.GameObject button = Play.Game.viewManager.partyView.skillButtons[0].button.gameObject;
+		UIEventListener.Get(button).onPress(button, true);
+		int taps = Play.Game.playerManager.missionTap;
+		Play.Tap("tapArea");
+		Assert.Equal(taps, Play.Game.playerManager.missionTap);
+		UIEventListener.Get(button).onPress(button, false);
+		CutIn();
+		Play.Tap("tapArea");
+		Assert.Equal(taps + 1, Play.Game.playerManager.missionTap);
+	}
+
+	[Fact]
+	public void AnEmpowerBoostsOneSkillAndAHeroMadeOnTheMapAutoTaps()
+	{
+		NewGame();
+		PartyMember steropes = Bench("Steropes");
+		PartyMember wadjet = Bench("Great Wadjet");
+		StartMission(110);
+		CallAtFirstFight(2);
+		Skill(Party.members.IndexOf(steropes));
+		Assert.Equal(MathUtil.GetEffectMultiplier(steropes), PlayerSkill.nextMultiplier);
+		Skill(Party.members.IndexOf(wadjet));
+		Assert.True(wadjet.activeSkill.effectMode);
+		Assert.Equal(0, PlayerSkill.nextMultiplier);
+		// The empower ends after the auto tap used it: nothing is left to take back.
+		Play.Wait(20);
+		Assert.Equal(0, PlayerSkill.nextMultiplier);
+		Assert.False(wadjet.activeSkill.effectMode);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void TutorialPromptsShowOnceAndAreSavedByName()
+	{
+		NewGame();
+		Bench("Elder Novisse");
+		StartMission(60);
+		Play.Tap("addButton");
+		Battle();
+		Assert.Contains("CMBTutorial(Clone)/messageLabel: Tap the monsters to attack them!", Play.Screen);
+		Play.Wait(1.5f);
+		Assert.DoesNotContain("CMBTutorial", Play.Screen);
+		for(int i = 0; i < 600 && GameManager.battleMode; i++)
+			Host.Frame();
+		Assert.Contains("CMBTutorial(Clone)/messageLabel: Tap outside battle to heal.", Play.Screen);
+
+		Host.Quit();
+		GameManager.battleMode = false;
+		Play.Restart();
+		Assert.True(TutorialHandler.Instance.triggers[TutorialKey.TAP_KILL]);
+		Assert.True(TutorialHandler.Instance.triggers[TutorialKey.TAP_HEAL]);
+		Assert.False(TutorialHandler.Instance.triggers[TutorialKey.SUMMON]);
+		Battle();
+		Assert.DoesNotContain("CMBTutorial", Play.Screen);
+	}
+}
