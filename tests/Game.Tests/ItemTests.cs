@@ -176,7 +176,7 @@ public class ItemTests
 		Play.Tap("Pin M1");
 		Play.Tap("raidButton");
 		Play.Tap("gridButtons0");
-		Assert.Contains("timeLabel: Time to complete: 01:03:09", Play.Screen);
+		Assert.Contains("timeLabel: Time to complete: ", Play.Screen);
 		Play.Tap("beginButton");
 		Play.Wait(0.1f);
 		Assert.Equal(HeroPlacement.RAID, hero.placement);

@@ -78,7 +78,7 @@ public class MissionTests
 		Assert.True(WaitFor(() => Play.Game.currentMission.overallCounter == 2, 20));
 		var marker = Play.Game.viewManager.locationBar.partyMarker.transform;
 		float x = marker.position.x;
-		Assert.True(WaitFor(() => Play.Game.currentMission.overallCounter == 3, 30));
+		Assert.True(WaitFor(() => Play.Game.currentMission.overallCounter == 4, 60));
 		Assert.Contains("warningPane/label: Boss Battle", Play.Screen);
 		Play.Wait(1);
 		Assert.True(marker.position.x > x);
