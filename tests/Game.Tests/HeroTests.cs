@@ -9,23 +9,11 @@ public class HeroTests
 	static PlayerManager Pm { get { return Play.Game.playerManager; } }
 	static PartyManager Party { get { return Play.Game.partyManager; } }
 
-	static void Give(string id, int count = 1)
-	{
-		for(int i = 0; i < count; i++)
-			Pm.AddItem(ItemFactory.Instance.GetItem(id));
-	}
-
 	/// <summary>A tap, then a frame for a panel it opens to start.</summary>
 	static void Tap(string name)
 	{
 		Play.Tap(name);
 		Play.Wait(0.04f);
-	}
-
-	static PartyMember Hero(string name)
-	{
-		Party.AddMemberToBench(PartyFactory.Instance.GetPartyMember(name));
-		return Party.memberBench.Last();
 	}
 
 	/// <summary>25 taps shatter the crystal; the explosion lasts 5 s.</summary>
@@ -53,7 +41,7 @@ public class HeroTests
 	public void SummonGivesANewHeroThenExpForTheSameHero()
 	{
 		NewGame();
-		Give("RUNE_HOPPING_CROW", 4);
+		Play.Give("RUNE_HOPPING_CROW", 4);
 		Tap("summonButton");
 		Tap("SummonPanel(Clone)/tributeEntry/button");
 		Assert.Contains("CrystalPanel(Clone)/breakLabel: Tap the crystal to break it!", Play.Screen);
@@ -77,12 +65,12 @@ public class HeroTests
 	public void SummonNeedsRunesSpendsOnlyOnBreakAndExpOverTheCostLevelsUp()
 	{
 		NewGame();
-		Give("RUNE_STEROPES", 14);
+		Play.Give("RUNE_STEROPES", 14);
 		Tap("summonButton");
 		Tap("grid/tributeEntry(Clone)/button");
 		Assert.DoesNotContain("CrystalPanel", Play.Screen);
 
-		Give("RUNE_HOPPING_CROW", 4);
+		Play.Give("RUNE_HOPPING_CROW", 4);
 		Tap("closeButton");
 		Tap("summonButton");
 		Tap("SummonPanel(Clone)/tributeEntry/button");
@@ -92,7 +80,7 @@ public class HeroTests
 		Assert.Equal(4, Pm.GetItemCount("RUNE_HOPPING_CROW"));
 		Assert.Empty(Party.memberBench);
 
-		Hero("Hopping Crow").AddExp(30);
+		Play.Hero("Hopping Crow").AddExp(30);
 		Tap("SummonPanel(Clone)/tributeEntry/button");
 		BreakCrystal();
 		Play.Wait(2.5f);
@@ -106,11 +94,11 @@ public class HeroTests
 	public void ProfileEquipsFromThePopupThenEvolves()
 	{
 		NewGame();
-		Hero("Hopping Crow");
-		Give("EQUIP_SWORD");
-		Give("EQUIP_SWORD+");
-		Give("EQUIP_MAIL");
-		Give("EQUIP_RING");
+		Play.Hero("Hopping Crow");
+		Play.Give("EQUIP_SWORD");
+		Play.Give("EQUIP_SWORD+");
+		Play.Give("EQUIP_MAIL");
+		Play.Give("EQUIP_RING");
 		Tap("summonButton2");
 		Assert.Contains("HeroGridPanel(Clone)/heroName: Hopping Crow", Play.Screen);
 		Tap("partyButton");
@@ -143,8 +131,8 @@ public class HeroTests
 	{
 		NewGame();
 		foreach(string name in new[] { "Novisse", "Wadjet", "Spring Sentry", "Steropes", "Big Bear" })
-			Hero(name);
-		Give("EQUIP_SWORD");
+			Play.Hero(name);
+		Play.Give("EQUIP_SWORD");
 		Tap("partyButton");
 		Tap("nextButton");
 		Assert.Contains("selection0/heroName: Big Bear", Play.Screen);
@@ -168,8 +156,8 @@ public class HeroTests
 		NewGame();
 		try
 		{
-			Hero("Novisse");
-			Give("ARTIFACT_SWORD_GLYPH");
+			Play.Hero("Novisse");
+			Play.Give("ARTIFACT_SWORD_GLYPH");
 			PartyDpsArtifact glyph = (PartyDpsArtifact)Pm.artifacts.Single();
 			float first = glyph.addDps;
 			Assert.InRange(first, 2 * 0.75f, 2 * 1.25f * 1.01f);
@@ -197,8 +185,8 @@ public class HeroTests
 		NewGame();
 		try
 		{
-			PartyMember crow = Hero("Hopping Crow");
-			Give("ARTIFACT_HEART_GLYPH");
+			PartyMember crow = Play.Hero("Hopping Crow");
+			Play.Give("ARTIFACT_HEART_GLYPH");
 			PartyHpArtifact heart = (PartyHpArtifact)Pm.artifacts.Single();
 			Assert.Equal(20 + heart.addHp, crow.maxHp, 3);
 			Tap("artifactsButton");
@@ -206,7 +194,7 @@ public class HeroTests
 			Assert.Equal(0, heart.level);
 			Assert.Equal(0, Pm.GetResourceCount("Gold"));
 
-			Give("ARTIFACT_WEALTH_GLYPH");
+			Play.Give("ARTIFACT_WEALTH_GLYPH");
 			ResourceArtifact wealth = (ResourceArtifact)Pm.artifacts.Last();
 			Pm.AddResource("Gold", 100);
 			Assert.Equal(100 * (1 + UnityEngine.Mathf.Floor(wealth.resourceMultiplier)), Pm.GetResourceCount("Gold"), 2);

@@ -12,12 +12,6 @@ public class ItemTests
 	static float Gold { get { return Pm.GetResourceCount("Gold"); } }
 	static ItemPanel Items { get { return Object.FindObjectOfType<ItemPanel>(); } }
 
-	static void Give(string id, int count = 1)
-	{
-		for(int i = 0; i < count; i++)
-			Pm.AddItem(ItemFactory.Instance.GetItem(id));
-	}
-
 	/// <summary>Grid slots share one name; the tapped one gets its own.</summary>
 	static void TapSlot(int slot)
 	{
@@ -30,24 +24,10 @@ public class ItemTests
 		return Items.gridButtons[slot].transform.FindChild("BG").GetComponent<UISprite>().color.g == 1f;
 	}
 
-	static PartyMember Hero(string name)
-	{
-		PartyMember hero = PartyFactory.Instance.GetPartyMember(name);
-		Play.Game.partyManager.AddMemberToBench(hero);
-		return hero;
-	}
-
 	static string Markers()
 	{
 		return string.Join(",", Play.Game.viewManager.map.pins[0].transform.Cast<Transform>()
 			.Where(t => t.gameObject != null && t.name.StartsWith("raid") && !t.name.StartsWith("raidLatest")).Select(t => t.name));
-	}
-
-	/// <summary>Wall-clock timers read GameManager's start time: moving it back lets time pass at once.</summary>
-	static void MoveClock(double seconds)
-	{
-		FieldInfo start = typeof(GameManager).GetField("gameStartTime", BindingFlags.NonPublic | BindingFlags.Instance);
-		start.SetValue(Play.Game, ((DateTime)start.GetValue(Play.Game)).AddSeconds(-seconds));
 	}
 
 	[Fact]
@@ -55,9 +35,9 @@ public class ItemTests
 	{
 		Play.NewGame();
 		float dps = MathUtil.addDps;
-		Give("ITEM_NATURE_ESSENCE", 2);
-		Give("ARTIFACT_SWORD_GLYPH");
-		Give("EQUIP_SWORD+");
+		Play.Give("ITEM_NATURE_ESSENCE", 2);
+		Play.Give("ARTIFACT_SWORD_GLYPH");
+		Play.Give("EQUIP_SWORD+");
 		Pm.AddResource("Gold", 10);
 		Play.Tap("itemButton");
 		Assert.Contains("itemCountLabel: 4 / 16", Play.Screen);
@@ -87,9 +67,9 @@ public class ItemTests
 	public void OnPageTwoTheUsedOrBrokenItemsSlotStaysHighlighted()
 	{
 		Play.NewGame();
-		Give("ITEM_BCLAN_SIGIL", 16);
-		Give("ARTIFACT_SWORD_GLYPH");
-		Give("ITEM_NATURE_ESSENCE", 2);
+		Play.Give("ITEM_BCLAN_SIGIL", 16);
+		Play.Give("ARTIFACT_SWORD_GLYPH");
+		Play.Give("ITEM_NATURE_ESSENCE", 2);
 		Play.Tap("itemButton");
 		Play.Tap("nextButton");
 		TapSlot(2);
@@ -108,7 +88,7 @@ public class ItemTests
 	public void ShortOfGoldNothingIsBoughtAndTheMessageLeadsBack()
 	{
 		Play.NewGame();
-		Give("ARTIFACT_SWORD_GLYPH");
+		Play.Give("ARTIFACT_SWORD_GLYPH");
 		Play.Tap("itemButton");
 		Play.Tap("expandButton");
 		Assert.Contains("messageLabel: Not enough gold.", Play.Screen);
@@ -171,7 +151,7 @@ public class ItemTests
 	public void RaidRunsOnTheTimerAndEndsFromThePinWithRewards()
 	{
 		Play.NewGame();
-		PartyMember hero = Hero("Hopping Crow");
+		PartyMember hero = Play.Hero("Hopping Crow");
 		EnemyFactory.Instance.UnlockRaid("M1");
 		Play.Tap("Pin M1");
 		Play.Tap("raidButton");
@@ -181,7 +161,7 @@ public class ItemTests
 		Play.Wait(0.1f);
 		Assert.Equal(HeroPlacement.RAID, hero.placement);
 		Assert.Equal("raidMarker(Clone)", Markers());
-		MoveClock(3790);
+		Play.MoveClock(3790);
 		Play.Wait(0.1f);
 		Assert.Equal("raidCompleteMarker(Clone)", Markers());
 		Play.Tap("Pin M1");
@@ -201,8 +181,8 @@ public class ItemTests
 	public void RaidNeedsAClearedMissionAPickedHeroAndItsTime()
 	{
 		Play.NewGame();
-		Hero("Hopping Crow");
-		PartyMember other = Hero("Novisse");
+		Play.Hero("Hopping Crow");
+		PartyMember other = Play.Hero("Novisse");
 		Play.Tap("Pin M1");
 		Play.Tap("raidButton");
 		Assert.DoesNotContain("RaidPanel", Play.Screen);

@@ -30,17 +30,10 @@ public class MissionTests
 		return done();
 	}
 
-	/// <summary>Moves the wall clock the game's unscaled timers read (tap cooldown, resurrect countdown, cooldowns).</summary>
-	static void ShiftClock(double seconds)
-	{
-		var field = typeof(GameManager).GetField("gameStartTime", BindingFlags.NonPublic | BindingFlags.Instance);
-		field.SetValue(Play.Game, ((DateTime)field.GetValue(Play.Game)).AddSeconds(-seconds));
-	}
-
 	/// <summary>A tap after the tap area's 0.075 s cooldown has passed.</summary>
 	static void TapBattle(string name)
 	{
-		ShiftClock(0.1);
+		Play.MoveClock(0.1);
 		Play.Wait(0.05f);
 		Play.Tap(name);
 	}
@@ -167,7 +160,7 @@ public class MissionTests
 
 		StartM1();
 		Assert.Null(Play.Game.currentMission);
-		ShiftClock(361);
+		Play.MoveClock(361);
 		Play.Wait(0.1f);
 		Play.Tap("closeButton");
 		StartM1();
@@ -192,7 +185,7 @@ public class MissionTests
 		Assert.True(GameManager.battleMode);
 
 		WipeOut();
-		ShiftClock(16);
+		Play.MoveClock(16);
 		Play.Wait(0.1f);
 		Assert.DoesNotContain("ResurrectPanel", Play.Screen);
 		Assert.Contains("titleLabel: Loots", Play.Screen);

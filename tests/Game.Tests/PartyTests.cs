@@ -39,13 +39,6 @@ public class PartyTests
 		Play.Wait(0.1f);
 	}
 
-	/// <summary>Moves the wall clock the game's unscaled timers read (cut-in steps, tap cooldown).</summary>
-	static void Clock(double seconds)
-	{
-		FieldInfo start = typeof(GameManager).GetField("gameStartTime", BindingFlags.NonPublic | BindingFlags.Instance);
-		start.SetValue(Play.Game, ((DateTime)start.GetValue(Play.Game)).AddSeconds(-seconds));
-	}
-
 	/// <summary>Runs frames until a fight with living monsters is on.</summary>
 	static void Battle()
 	{
@@ -65,7 +58,7 @@ public class PartyTests
 	{
 		for(int i = 0; i < 6; i++)
 		{
-			Clock(1);
+			Play.MoveClock(1);
 			Play.Wait(0.2f);
 		}
 		Play.Wait(0.6f);

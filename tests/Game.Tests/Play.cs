@@ -47,6 +47,26 @@ public static class Play
 
 	public static GameManager Game { get { return GameManager.Instance; } }
 
+	/// <summary>Moves the wall clock the game's unscaled timers read (GameManager.realtimeSinceStartup) on.</summary>
+	public static void MoveClock(double seconds)
+	{
+		FieldInfo start = typeof(GameManager).GetField("gameStartTime", BindingFlags.NonPublic | BindingFlags.Instance);
+		start.SetValue(Game, ((DateTime)start.GetValue(Game)).AddSeconds(-seconds));
+	}
+
+	public static void Give(string id, int count = 1)
+	{
+		for(int i = 0; i < count; i++)
+			Game.playerManager.AddItem(ItemFactory.Instance.GetItem(id));
+	}
+
+	public static PartyMember Hero(string name)
+	{
+		PartyMember hero = PartyFactory.Instance.GetPartyMember(name);
+		Game.partyManager.AddMemberToBench(hero);
+		return hero;
+	}
+
 	public static void Tap(string name) { Assert.True(Host.Tap(name), "nothing active named " + name + "\n" + Host.Dump()); }
 
 	public static void Wait(float seconds) { Host.Run(seconds); }

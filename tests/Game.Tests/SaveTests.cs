@@ -17,8 +17,7 @@ public class SaveTests
 	/// <summary>Moves the game's wall clock (GameManager.realtimeSinceStartup) on.</summary>
 	static void Later(float seconds)
 	{
-		var field = typeof(GameManager).GetField("gameStartTime", BindingFlags.NonPublic | BindingFlags.Instance);
-		field.SetValue(Game, ((DateTime)field.GetValue(Game)).AddSeconds(-seconds));
+		Play.MoveClock(seconds);
 		Play.Wait(0.1f);
 	}
 
