@@ -1,5 +1,6 @@
 // Stand-in for Unity's GameObject (the engine is not rebuilt; plain stand-in that lets the game's code run).
-// On a placeholder (scene or prefab asset the host did not build), GetComponent<T>() adds T when missing.
+// On a placeholder (scene or prefab asset the host did not build), GetComponent<T>() adds T when missing, but
+// not on what the host's tap hits: a raycast hit has what it has.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -56,7 +57,7 @@ namespace UnityEngine
 		public T GetComponent<T>()
 		{
 			var c = Find(typeof(T));
-			if(c == null && placeholder && typeof(Component).IsAssignableFrom(typeof(T)) && !typeof(T).IsAbstract)
+			if(c == null && placeholder && this != Host.tapped && typeof(Component).IsAssignableFrom(typeof(T)) && !typeof(T).IsAbstract)
 				c = AddComponent(typeof(T));
 			return c is T t ? t : default(T);
 		}
