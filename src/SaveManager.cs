@@ -29,7 +29,6 @@ public class SaveManager : Singleton<SaveManager> {
         try {
             using (var writer = ES2Writer.Create(GetSaveDir() + SaveManager.TEMP_FILE, GetEncryptSettings())) {
                 
-                SavePartyMembers(writer);
                 SaveBenchMembers(writer);
                 SavePlayerStats(writer);
                 SaveAchievements(writer);
@@ -37,7 +36,8 @@ public class SaveManager : Singleton<SaveManager> {
                 SaveMissionCooldown(writer);
                 SaveRaid(writer);
                 SaveTutorial(writer);
-                if (Singleton<GameManager>.Instance.currentMission != null) {
+                if (Singleton<GameManager>.Instance.currentMission != null && !Singleton<GameManager>.Instance.currentMission.IsComplete()) {
+                    SavePartyMembers(writer);
                     SavePartyStats(writer);
                     SaveMission(writer);
                     SaveMissionStats(writer);

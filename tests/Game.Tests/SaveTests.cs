@@ -70,6 +70,28 @@ public class SaveTests
 	}
 
 	[Fact]
+	public void QuitOnTheRewardsPanelBringsBackTheMapWithTheMissionsRewards()
+	{
+		Play.NewGame();
+		Heroes("Elder Novisse", "Great Wadjet", "Steropes");
+		for(int i = 0; i < 3; i++)
+			Game.partyManager.AddMember(i);
+		Play.Tap("Pin M1");
+		Play.Tap("startButton");
+		for(int i = 0; i < 9000 && !Game.currentMission.IsComplete(); i++)
+			Host.Frame();
+		Play.Wait(3);
+		Assert.Contains("titleLabel: Mission Complete", Play.Screen);
+		Host.Quit();
+		Play.Restart();
+		Assert.True(Game.viewManager.map.gameObject.activeInHierarchy);
+		Assert.Empty(Game.partyManager.members);
+		Assert.Equal(50, Player.GetResourceCount("Gold"));
+		Assert.Contains(Player.items, i => i.id == "RUNE_HOPPING_CROW");
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void FocusLossTheThirtySecondTimerAndAMissionStartSaveWithoutQuitting()
 	{
 		Play.NewGame();
