@@ -102,6 +102,12 @@ public class PlayerManager
 		saveManager.LoadMission();
 		// After the mission, which a weakening blessing acts on.
 		saveManager.LoadIAPSkillStatus();
+		// A player saved while down (the party wiped) is taken down again, so the resurrect
+		// choice comes back.
+		if (hp == 0 && gm.currentMission != null) {
+			hp = maxHp;
+			ApplyDamage(maxHp);
+		}
 	}
 
 	public void Update() {

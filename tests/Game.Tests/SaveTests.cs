@@ -92,6 +92,28 @@ public class SaveTests
 	}
 
 	[Fact]
+	public void AWipedPlayerGetsTheResurrectChoiceAgainAfterARestart()
+	{
+		Play.NewGame();
+		PartyMember hero = Play.Hero("Hopping Crow");
+		Game.partyManager.AddMember(0);
+		Player.AddResource("Gold", 10);
+		Play.Tap("Pin M1");
+		Play.Tap("startButton");
+		Play.Wait(35);
+		hero.ApplyDamage(hero.maxHp);
+		Player.ApplyDamage(Player.hp);
+		Host.Quit();
+		Play.Restart();
+		Assert.Contains("playerSprite/lifebar: 0%", Play.Screen);
+		Play.Tap("resurrectButton");
+		Assert.Equal(9, Player.GetResourceCount("Gold"));
+		Assert.Equal(Player.maxHp * 0.25f, Player.hp);
+		Assert.False(Game.partyManager.members[0].dead);
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void FocusLossTheThirtySecondTimerAndAMissionStartSaveWithoutQuitting()
 	{
 		Play.NewGame();
