@@ -99,6 +99,7 @@ public class SaveManager : Singleton<SaveManager> {
     public void LoadRaid() {
         if (!Constants.SAVE_ENABLED || !HasTempData()) return;
 
+        Singleton<RaidManager>.Instance.raids.Clear();
         using (var reader = this.GetDataReader()) {
 
             if (!reader.TagExists("Raid_missionCount")) return;

@@ -220,10 +220,13 @@ public class SaveTests
 	}
 
 	[Fact]
-	public void AnotherDeviceAsksToSynchAndNoConnectionBringsBackTheMap()
+	public void AnotherDeviceAsksToSynchNoConnectionBringsBackTheMapAndALoadKeepsOneCopyOfEachRaid()
 	{
 		Play.NewGame("phone");
 		Player.AddResource("Gold", 5);
+		Play.Hero("Hopping Crow");
+		RaidManager.Instance.AddRaid(M1, Game.partyManager.memberBench.GetRange(0, 1));
+		Later(10);
 		Host.Quit();
 		Play.Restart("phone");
 		Assert.DoesNotContain("SynchSaveDialog", Play.Screen);
@@ -246,6 +249,20 @@ public class SaveTests
 			Assert.False(FacebookHelper.Instance.IsLoggedIn());
 		}
 		finally { Environment.SetEnvironmentVariable("GAME_OFFLINE", null); }
+
+		Play.Tap("closeButton");
+		Play.Tap("facebookButton");
+		Play.Tap("connectButton");
+		Play.Wait(3.5f);
+		Play.Tap("confirmButton");
+		Play.Wait(0.5f);
+		Assert.Single(RaidManager.Instance.raids);
+		Host.Quit();
+		Play.Restart("tablet");
+		Later(M1.raidTimer.GetRemainingTime() + 1);
+		Play.Tap("Pin M1");
+		Assert.Contains("RewardsPanel(Clone)/titleLabel: Mission Complete", Play.Screen);
+		Assert.Empty(RaidManager.Instance.raids);
 		Play.NoErrors();
 	}
 
