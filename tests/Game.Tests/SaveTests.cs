@@ -70,6 +70,50 @@ public class SaveTests
 	}
 
 	[Fact]
+	public void QuitOnTheRewardsPanelBringsBackTheMapWithTheMissionsRewards()
+	{
+		Play.NewGame();
+		Heroes("Elder Novisse", "Great Wadjet", "Steropes");
+		for(int i = 0; i < 3; i++)
+			Game.partyManager.AddMember(i);
+		Play.Tap("Pin M1");
+		Play.Tap("startButton");
+		for(int i = 0; i < 9000 && !Game.currentMission.IsComplete(); i++)
+			Host.Frame();
+		Play.Wait(3);
+		Assert.Contains("titleLabel: Mission Complete", Play.Screen);
+		Host.Quit();
+		Play.Restart();
+		Assert.True(Game.viewManager.map.gameObject.activeInHierarchy);
+		Assert.Empty(Game.partyManager.members);
+		Assert.Equal(50, Player.GetResourceCount("Gold"));
+		Assert.Contains(Player.items, i => i.id == "RUNE_HOPPING_CROW");
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void AWipedPlayerGetsTheResurrectChoiceAgainAfterARestart()
+	{
+		Play.NewGame();
+		PartyMember hero = Play.Hero("Hopping Crow");
+		Game.partyManager.AddMember(0);
+		Player.AddResource("Gold", 10);
+		Play.Tap("Pin M1");
+		Play.Tap("startButton");
+		Play.Wait(35);
+		hero.ApplyDamage(hero.maxHp);
+		Player.ApplyDamage(Player.hp);
+		Host.Quit();
+		Play.Restart();
+		Assert.Contains("playerSprite/lifebar: 0%", Play.Screen);
+		Play.Tap("resurrectButton");
+		Assert.Equal(9, Player.GetResourceCount("Gold"));
+		Assert.Equal(Player.maxHp * 0.25f, Player.hp);
+		Assert.False(Game.partyManager.members[0].dead);
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void FocusLossTheThirtySecondTimerAndAMissionStartSaveWithoutQuitting()
 	{
 		Play.NewGame();
@@ -176,10 +220,13 @@ public class SaveTests
 	}
 
 	[Fact]
-	public void AnotherDeviceAsksToSynchAndNoConnectionBringsBackTheMap()
+	public void AnotherDeviceAsksToSynchNoConnectionBringsBackTheMapAndALoadKeepsOneCopyOfEachRaid()
 	{
 		Play.NewGame("phone");
 		Player.AddResource("Gold", 5);
+		Play.Hero("Hopping Crow");
+		RaidManager.Instance.AddRaid(M1, Game.partyManager.memberBench.GetRange(0, 1));
+		Later(10);
 		Host.Quit();
 		Play.Restart("phone");
 		Assert.DoesNotContain("SynchSaveDialog", Play.Screen);
@@ -202,6 +249,20 @@ public class SaveTests
 			Assert.False(FacebookHelper.Instance.IsLoggedIn());
 		}
 		finally { Environment.SetEnvironmentVariable("GAME_OFFLINE", null); }
+
+		Play.Tap("closeButton");
+		Play.Tap("facebookButton");
+		Play.Tap("connectButton");
+		Play.Wait(3.5f);
+		Play.Tap("confirmButton");
+		Play.Wait(0.5f);
+		Assert.Single(RaidManager.Instance.raids);
+		Host.Quit();
+		Play.Restart("tablet");
+		Later(M1.raidTimer.GetRemainingTime() + 1);
+		Play.Tap("Pin M1");
+		Assert.Contains("RewardsPanel(Clone)/titleLabel: Mission Complete", Play.Screen);
+		Assert.Empty(RaidManager.Instance.raids);
 		Play.NoErrors();
 	}
 
