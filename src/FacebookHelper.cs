@@ -1,7 +1,9 @@
+using UnityEngine;
 using Facebook.Unity.Example;
 
 /// <summary>
-/// Facebook sign-in for cloud saves.
+/// Facebook sign-in for cloud saves. A player who signs in is flagged (HasFB) so that the next start logs
+/// in through Facebook.
 /// </summary>
 public class FacebookHelper : Singleton<FacebookHelper> {
 
@@ -9,6 +11,8 @@ public class FacebookHelper : Singleton<FacebookHelper> {
 
 	public void Init(VoidDelegate onInitialized) {
 		userId = FacebookSignIn.UserId;
+		if (IsLoggedIn())
+			PlayerPrefs.SetString("HasFB", "true");
 		onInitialized();
 	}
 

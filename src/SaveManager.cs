@@ -404,6 +404,7 @@ public class SaveManager : Singleton<SaveManager> {
         writer.Write(pm.boostExp, "PlayerStat_boostExp");
         writer.Write(pm.levelExp, "PlayerStat_levelExp");
         writer.Write(pm.invSlot, "PlayerStat_invSlot");
+        writer.Write(((InvExpansion)pm.items[0]).expandCount, "PlayerStat_expandCount");
         writer.Write(pm.level, "PlayerStat_level");
         writer.Write(pm.hp, "PlayerStat_hp");
 
@@ -435,6 +436,7 @@ public class SaveManager : Singleton<SaveManager> {
             this.ReadData(reader, "PlayerStat_boostExp", ref pm.boostExp);
             this.ReadData(reader, "PlayerStat_levelExp", ref pm.levelExp);
             this.ReadData(reader, "PlayerStat_invSlot", ref pm.invSlot);
+            this.ReadData(reader, "PlayerStat_expandCount", ref ((InvExpansion)pm.items[0]).expandCount);
             this.ReadData(reader, "PlayerStat_level", ref pm.level);
             pm.ResolveLevel();
             this.ReadData(reader, "PlayerStat_hp", ref pm.hp);

@@ -163,8 +163,8 @@ public class ViewManager : MonoBehaviour {
 		placed[(int)side] = null;
 		if(window == null)
 			return;
-		// The panel is the window's ancestor right under mainPanel.
-		while(window.parent != mainPanel.transform)
+		// The panel is the window's ancestor right under mainPanel (or its root, once removed).
+		while(window.parent != mainPanel.transform && window.parent != null)
 			window = window.parent;
 		RemovePanel(window.gameObject);
 	}

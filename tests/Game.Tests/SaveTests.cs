@@ -49,6 +49,7 @@ public class SaveTests
 		Player.AddResource("Gold", 120);
 		Player.AddItem(ItemFactory.Instance.GetItem("EQUIP_SWORD"));
 		AchievementManager.Instance.AddCount("ACHIEVEMENT_LIKE_A_BOSS", 3);
+		Player.items[0].ResolveRoutine();	// the inventory expanded once
 		Play.Tap("Pin M1");
 		Play.Tap("startButton");
 		Play.Wait(1);
@@ -60,6 +61,7 @@ public class SaveTests
 		Assert.Equal(HeroPlacement.BENCH, Game.partyManager.memberBench[2].placement);
 		Assert.Equal(120, Player.GetResourceCount("Gold"));
 		Assert.Equal("EQUIP_SWORD", Player.items[1].id);
+		Assert.Equal(1, ((InvExpansion)Player.items[0]).expandCount);
 		Assert.Equal(3, AchievementManager.Instance.achievements["ACHIEVEMENT_LIKE_A_BOSS"].progress);
 		Assert.True(TutorialHandler.Instance.triggers[TutorialKey.TAP_HEAL]);
 		Assert.Equal("M1", Game.currentMission.id);
@@ -152,6 +154,10 @@ public class SaveTests
 			Play.Wait(3.5f);
 			Assert.True(FacebookHelper.Instance.IsLoggedIn());
 			Play.Tap("cancelButton");
+			Play.Tap("Pin M1");
+			Play.Tap("startButton");
+			Host.Quit();
+			Play.Restart("phone");	// signed in again at start
 			Later(31);
 			Assert.True(File.Exists(Path.Combine(server, "files", "phone", "player_server.sav", "data_phone")));
 
@@ -165,6 +171,8 @@ public class SaveTests
 			Play.Wait(0.5f);
 			Assert.Equal("phone", Game.userName);
 			Assert.Equal(77, Player.GetResourceCount("Gold"));
+			Assert.Equal("M1", Game.currentMission.id);
+			Assert.False(SaveManager.Instance.blockSynch);
 			Assert.Contains("goldValue: 77", Play.Screen);
 			Play.NoErrors();
 		}
