@@ -36,6 +36,9 @@ public class MissionsPanel : MonoBehaviour {
 		gm.playerManager.UseResource("Energy", mission.energyReq);
 		Singleton<EnemyFactory>.Instance.StartMissionCooldown(mission.id);
 		gm.currentMission = Singleton<EnemyFactory>.Instance.GetMission(mission.id);
+		// A held weakening blessing acts on each mission it lasts into.
+		if(gm.playerManager.iapSkill is IAPWeakenSkill)
+			gm.playerManager.iapSkill.Execute();
 		gm.viewManager.locationBar.Init(gm.currentMission);
 		gameObject.SetActive(false);
 		gm.StartMission();

@@ -239,4 +239,30 @@ public class MissionTests
 		Assert.DoesNotContain("iapSkillLabel", Play.Screen);
 		Play.NoErrors();
 	}
+
+	[Fact]
+	public void WeaknessPrayedOnTheMapHalvesEachMissionItLastsIntoAndEndsAtNoDeduction()
+	{
+		NewGameWithParty("Elder Novisse", "Great Wadjet", "Steropes");
+		SkillFactory.Instance.iapSkills.RemoveAll(s => !(s is IAPWeakenSkill));
+		Player.AddResource("Gold", 20);
+		Play.Tap("blessingButton");
+		Play.Tap("prayButton");
+		StartM1();
+		Assert.True(WaitFor(InBattle, 40));
+		Assert.All(Play.Game.currentEncounter.enemies, e => Assert.Equal(e.maxHp / 2, e.hp));
+
+		// M1's four encounters use three; the last two are used up in M2.
+		Assert.True(WaitFor(() => Play.Game.currentMission.IsComplete(), 200));
+		Play.Wait(3);
+		Play.Tap("confirmButton");
+		Party.AddMember(0);
+		Play.Tap("Pin M2");
+		Play.Tap("startButton");
+		Assert.True(WaitFor(InBattle, 40));
+		Assert.All(Play.Game.currentEncounter.enemies, e => Assert.Equal(e.maxHp / 2, e.hp));
+		Assert.True(WaitFor(() => Player.iapSkill == null, 100));
+		Assert.Equal(0f, Play.Game.currentMission.hpDeduction);
+		Play.NoErrors();
+	}
 }
