@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using StandIn;
@@ -58,6 +59,15 @@ public class HeroTests
 		Assert.Single(Party.memberBench);
 		Assert.Contains("HeroProfilePanel(Clone)/levelValue: Level 2", Play.Screen);
 		Assert.Equal(0, Pm.GetItemCount("RUNE_HOPPING_CROW"));
+
+		// M2's end hands out its rewards and a loot from its list: the next hero's runes and an artifact.
+		Play.Game.currentMission = EnemyFactory.Instance.GetMission("M2");
+		string artifact = Play.Game.currentMission.loots.First(id => ItemFactory.Instance.GetItem(id) is Artifact);
+		Party.loots.Add(new KeyValuePair<string, LootData>(artifact, new LootData { name = artifact, count = 1 }));
+		Play.Game.enemyManager.DisplayMissionReward();
+		Play.Wait(5);
+		Assert.Equal(5, Pm.GetItemCount("RUNE_NOVISSE"));
+		Assert.Equal(artifact, Pm.artifacts.Single().id);
 		Play.NoErrors();
 	}
 
