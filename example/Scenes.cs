@@ -33,6 +33,12 @@ public static class Scenes
 		Host.ListSize("BuyGoldPanel.goldLabels", 4);
 		Host.ListSize("RewardsPanel.heroes", 5);
 		Host.Configure<GameManager>(gm => gm.lansdscape = true);
+		// Each "Add" label is its party button's own: hiding the button hides the label.
+		Host.Configure<PartyView>(v =>
+		{
+			for(int i = 0; i < v.partyButtons.Count; i++)
+				v.partyButtonLabels[i].transform.parent = v.partyButtons[i].transform;
+		});
 		// The level-up row template sits in the table that its clones join and RefreshEntries walks.
 		Host.Configure<LevelUpPanel>(p => p.entries[0].transform.parent = p.heroTable.transform);
 		PoolManager.onPrefabCreated = (pool, prefab) =>

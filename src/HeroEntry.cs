@@ -93,7 +93,8 @@ public class HeroEntry : MonoBehaviour
                         refund = MathUtil.GetHeroSummonCost(this.member);
                     }
 
-                    gm.playerManager.AddBoost(refund);
+                    // Spent exp comes back as it was paid: no boost multiplier, no mission gain.
+                    gm.playerManager.SpendExp(-refund);
                     gm.partyManager.RemoveMember(this.member.viewReference);
 
                     gm.viewManager.partyView.RefreshExp(0f);

@@ -384,7 +384,7 @@ public class PartyView : MonoBehaviour {
 		int index = -1;
 		float val = 0f;
 		// Check for man with least health
-		for(int i = 0; i < members.Count; i++)	{
+		for(int i = 0; i < memCount; i++)	{
 			// Lifebar values run from 0 to 1; zero marks a dead member and is skipped, and also
 			// serves as the "nothing found yet" marker.
 			float cur = members[i].lifebar.slider.value;

@@ -76,15 +76,19 @@ public class PartyTests
 		Assert.Equal(HeroPlacement.PARTY, crow.placement);
 		Assert.Equal(80, Play.Game.playerManager.boostExp);
 		Assert.Contains("skillButtons0/skillLabel: Strike", Play.Screen);
+		Assert.DoesNotContain("partyButtonLabels0", Play.Screen);
 
 		Open("levelUpButton");
 		Play.Tap("boostButton");
 		Assert.Equal(2, crow.boost);
 		Assert.Equal(40, Play.Game.playerManager.boostExp);
 		Assert.Contains("entries0/boost: 90", Play.Screen);
+		// Under a Blessing of Boost the refund still gives back what was paid, and earns nothing.
+		Play.Game.playerManager.AddResourceMultiplier("Boost", 3);
 		Play.Tap("removeButton");
 		// The last boost (priced at boost 1) comes back; the hero leaves with its boost.
 		Assert.Equal(80, Play.Game.playerManager.boostExp);
+		Assert.Equal(100, Play.Game.playerManager.missionBoost);
 		Assert.Empty(Party.members);
 		Assert.Equal(1, crow.boost);
 		Assert.Contains("noMemLabel: No heroes in the party.", Play.Screen);
@@ -199,7 +203,7 @@ public class PartyTests
 	public void TutorialPromptsShowOnceAndAreSavedByName()
 	{
 		NewGame();
-		Bench("Elder Novisse");
+		PartyMember novisse = Bench("Elder Novisse");
 		StartMission(60);
 		Play.Tap("addButton");
 		Battle();
@@ -209,6 +213,11 @@ public class PartyTests
 		for(int i = 0; i < 600 && GameManager.battleMode; i++)
 			Host.Frame();
 		Assert.Contains("CMBTutorial(Clone)/messageLabel: Tap outside battle to heal.", Play.Screen);
+		// A heal tap with the only hero down finds nobody to heal: a hidden slot holds no hero.
+		Play.Wait(1.5f);
+		novisse.ApplyDamage(novisse.maxHp);
+		Play.Tap("tapArea");
+		Play.NoErrors();
 
 		Host.Quit();
 		GameManager.battleMode = false;
