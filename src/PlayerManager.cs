@@ -281,6 +281,15 @@ public class PlayerManager
 		boostExp += boost;
 		missionBoost += boost;
 		gm.viewManager.partyView.RefreshExp(0f);
+
+		// The first time boost exp pays for a call, then for a boost, the prompt shows; one at a
+		// time, so the boost prompt waits for the next boost exp while the call prompt shows.
+		TutorialHandler tutorial = Singleton<TutorialHandler>.Instance;
+		if (gm.currentMission != null && !tutorial.triggers[TutorialKey.CALL] &&
+			gm.partyManager.memberBench.Exists(m => m.placement == HeroPlacement.BENCH && MathUtil.GetHeroSummonCost(m) <= boostExp))
+			tutorial.Trigger(TutorialKey.CALL);
+		else if (gm.partyManager.members.Exists(m => MathUtil.GetHeroBoostCost(m) <= boostExp))
+			tutorial.Trigger(TutorialKey.BOOST);
 	}
 
 	public void SpendExp(float exp) {

@@ -199,8 +199,9 @@ public class PartyTests
 	public void TutorialPromptsShowOnceAndAreSavedByName()
 	{
 		NewGame();
-		Bench("Elder Novisse");
+		PartyMember elder = Bench("Elder Novisse");
 		StartMission(60);
+		Assert.Contains("CMBTutorial(Clone)/messageLabel: Call a hero into battle.", Play.Screen);
 		Play.Tap("addButton");
 		Battle();
 		Assert.Contains("CMBTutorial(Clone)/messageLabel: Tap the monsters to attack them!", Play.Screen);
@@ -209,6 +210,8 @@ public class PartyTests
 		for(int i = 0; i < 600 && GameManager.battleMode; i++)
 			Host.Frame();
 		Assert.Contains("CMBTutorial(Clone)/messageLabel: Tap outside battle to heal.", Play.Screen);
+		Play.Game.playerManager.AddBoost(MathUtil.GetHeroBoostCost(elder));
+		Assert.Contains("CMBTutorial(Clone)/messageLabel: Boost a hero to make it stronger.", Play.Screen);
 
 		Host.Quit();
 		GameManager.battleMode = false;
@@ -216,7 +219,9 @@ public class PartyTests
 		Assert.True(TutorialHandler.Instance.triggers[TutorialKey.TAP_KILL]);
 		Assert.True(TutorialHandler.Instance.triggers[TutorialKey.TAP_HEAL]);
 		Assert.False(TutorialHandler.Instance.triggers[TutorialKey.SUMMON]);
+		Bench("Novisse");
 		Battle();
+		Play.Game.playerManager.AddBoost(1000);
 		Assert.DoesNotContain("CMBTutorial", Play.Screen);
 	}
 }
