@@ -205,6 +205,7 @@ public class PartyTests
 		NewGame();
 		PartyMember novisse = Bench("Elder Novisse");
 		StartMission(60);
+		Assert.Contains("CMBTutorial(Clone)/messageLabel: Call a hero into battle.", Play.Screen);
 		Play.Tap("addButton");
 		Battle();
 		Assert.Contains("CMBTutorial(Clone)/messageLabel: Tap the monsters to attack them!", Play.Screen);
@@ -213,6 +214,8 @@ public class PartyTests
 		for(int i = 0; i < 600 && GameManager.battleMode; i++)
 			Host.Frame();
 		Assert.Contains("CMBTutorial(Clone)/messageLabel: Tap outside battle to heal.", Play.Screen);
+		Play.Game.playerManager.AddBoost(MathUtil.GetHeroBoostCost(novisse));
+		Assert.Contains("CMBTutorial(Clone)/messageLabel: Boost a hero to make it stronger.", Play.Screen);
 		// A heal tap with the only hero down finds nobody to heal: a hidden slot holds no hero.
 		Play.Wait(1.5f);
 		novisse.ApplyDamage(novisse.maxHp);
@@ -225,7 +228,9 @@ public class PartyTests
 		Assert.True(TutorialHandler.Instance.triggers[TutorialKey.TAP_KILL]);
 		Assert.True(TutorialHandler.Instance.triggers[TutorialKey.TAP_HEAL]);
 		Assert.False(TutorialHandler.Instance.triggers[TutorialKey.SUMMON]);
+		Bench("Novisse");
 		Battle();
+		Play.Game.playerManager.AddBoost(1000);
 		Assert.DoesNotContain("CMBTutorial", Play.Screen);
 	}
 }
