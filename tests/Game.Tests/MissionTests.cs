@@ -23,13 +23,6 @@ public class MissionTests
 		return Party.members.ToArray();
 	}
 
-	static bool WaitFor(Func<bool> done, float seconds)
-	{
-		for(float t = 0; t < seconds && !done(); t += Host.FrameTime)
-			Host.Frame();
-		return done();
-	}
-
 	/// <summary>A tap after the tap area's 0.075 s cooldown has passed.</summary>
 	static void TapBattle(string name)
 	{
@@ -51,7 +44,7 @@ public class MissionTests
 		foreach(var m in Party.members)
 			m.ApplyDamage(m.maxHp);
 		Player.ApplyDamage(Player.hp - 1);
-		Assert.True(WaitFor(() => Play.Screen.Contains("ResurrectPanel(Clone)/giveUpButton"), 20));
+		Assert.True(Play.WaitFor(() => Play.Screen.Contains("ResurrectPanel(Clone)/giveUpButton"), 20));
 		Play.Wait(1); // hits already on their way land while the player is down
 	}
 
@@ -67,15 +60,15 @@ public class MissionTests
 		Assert.Equal(45, Player.GetResourceCount("Energy"));
 		Assert.Equal("M1", Play.Game.currentMission.id);
 		Party.lootMissCount = 1000;
-		Assert.True(WaitFor(() => Party.loots.Count == 1, 60));
-		Assert.True(WaitFor(() => Play.Game.currentMission.overallCounter == 2, 20));
+		Assert.True(Play.WaitFor(() => Party.loots.Count == 1, 60));
+		Assert.True(Play.WaitFor(() => Play.Game.currentMission.overallCounter == 2, 20));
 		var marker = Play.Game.viewManager.locationBar.partyMarker.transform;
 		float x = marker.position.x;
-		Assert.True(WaitFor(() => Play.Game.currentMission.overallCounter == 4, 60));
+		Assert.True(Play.WaitFor(() => Play.Game.currentMission.overallCounter == 4, 60));
 		Assert.Contains("warningPane/label: Boss Battle", Play.Screen);
 		Play.Wait(1);
 		Assert.True(marker.position.x > x);
-		Assert.True(WaitFor(() => Play.Game.currentMission.IsComplete(), 200));
+		Assert.True(Play.WaitFor(() => Play.Game.currentMission.IsComplete(), 200));
 		Assert.Equal(2, Play.Game.currentMission.currentStage);
 		Play.Wait(3);
 		var screen = Play.Screen;
@@ -102,7 +95,7 @@ public class MissionTests
 	{
 		var hero = NewGameWithParty("Spring Sentry")[0];
 		StartM1();
-		Assert.True(WaitFor(InBattle, 40));
+		Assert.True(Play.WaitFor(InBattle, 40));
 		hero.Heal(hero.maxHp, false);
 		var encounter = Play.Game.currentEncounter;
 		float start = encounter.enemies.Sum(e => e.hp);
@@ -122,7 +115,7 @@ public class MissionTests
 
 		for(int i = 0; i < 40 && !encounter.IsEliminated(); i++)
 			TapBattle("monsterView/monsters" + encounter.enemies.First(e => e.hp > 0).viewReference);
-		Assert.True(WaitFor(() => Play.Game.currentMission.overallCounter == 2, 10));
+		Assert.True(Play.WaitFor(() => Play.Game.currentMission.overallCounter == 2, 10));
 		Assert.Equal(encounter.enemies.Sum(e => e.boostExp), Player.boostExp, 3);
 		Assert.Equal(encounter.hasLoot ? 0 : 1, Party.lootMissCount);
 
@@ -146,7 +139,7 @@ public class MissionTests
 		Play.Tap("closeButton");
 		StartM1();
 		Assert.NotNull(Play.Game.currentMission);
-		Assert.True(WaitFor(InBattle, 40));
+		Assert.True(Play.WaitFor(InBattle, 40));
 
 		WipeOut();
 		Assert.Contains("goldLabel: Pay 1 gold to resurrect the party?", Play.Screen);
@@ -174,7 +167,7 @@ public class MissionTests
 		var hero = NewGameWithParty("Hopping Crow")[0];
 		Player.AddResource("Gold", 10);
 		StartM1();
-		Assert.True(WaitFor(InBattle, 40));
+		Assert.True(Play.WaitFor(InBattle, 40));
 		WipeOut();
 		Play.Tap("resurrectButton");
 		Assert.Equal(9, Player.GetResourceCount("Gold"));
@@ -204,7 +197,7 @@ public class MissionTests
 
 		Player.AddResource("Gold", 25);
 		StartM1();
-		Assert.True(WaitFor(InBattle, 40));
+		Assert.True(Play.WaitFor(InBattle, 40));
 		Play.Tap("blessingButton");
 		Play.Tap("prayButton");
 		var blessing = Player.iapSkill;
@@ -229,11 +222,11 @@ public class MissionTests
 		};
 		Assert.Equal(blessing is IAPWeakenSkill ? 0.5f : 4f, effect());
 		// Each cleared encounter uses up one; the last one takes the blessing back.
-		Assert.True(WaitFor(() => Play.Game.currentMission.overallCounter == 2, 30));
+		Assert.True(Play.WaitFor(() => Play.Game.currentMission.overallCounter == 2, 30));
 		Assert.Equal(4, blessing.levelNum);
 		Assert.Contains("iapSkillLabel: " + StringsFactory.Instance.GetString(blessing.name + "_NAME") + " (4)", Play.Screen);
 		blessing.levelNum = 1;
-		Assert.True(WaitFor(() => Play.Game.currentMission.overallCounter == 3, 30));
+		Assert.True(Play.WaitFor(() => Play.Game.currentMission.overallCounter == 3, 30));
 		Assert.Null(Player.iapSkill);
 		Assert.Equal(blessing is IAPWeakenSkill ? 0f : 1f, effect());
 		Assert.DoesNotContain("iapSkillLabel", Play.Screen);
@@ -249,19 +242,19 @@ public class MissionTests
 		Play.Tap("blessingButton");
 		Play.Tap("prayButton");
 		StartM1();
-		Assert.True(WaitFor(InBattle, 40));
+		Assert.True(Play.WaitFor(InBattle, 40));
 		Assert.All(Play.Game.currentEncounter.enemies, e => Assert.Equal(e.maxHp / 2, e.hp));
 
 		// M1's four encounters use three; the last two are used up in M2.
-		Assert.True(WaitFor(() => Play.Game.currentMission.IsComplete(), 200));
+		Assert.True(Play.WaitFor(() => Play.Game.currentMission.IsComplete(), 200));
 		Play.Wait(3);
 		Play.Tap("confirmButton");
 		Party.AddMember(0);
 		Play.Tap("Pin M2");
 		Play.Tap("startButton");
-		Assert.True(WaitFor(InBattle, 40));
+		Assert.True(Play.WaitFor(InBattle, 40));
 		Assert.All(Play.Game.currentEncounter.enemies, e => Assert.Equal(e.maxHp / 2, e.hp));
-		Assert.True(WaitFor(() => Player.iapSkill == null, 100));
+		Assert.True(Play.WaitFor(() => Player.iapSkill == null, 100));
 		Assert.Equal(0f, Play.Game.currentMission.hpDeduction);
 		Play.NoErrors();
 	}

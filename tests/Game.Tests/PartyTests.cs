@@ -42,9 +42,7 @@ public class PartyTests
 	/// <summary>Runs frames until a fight with living monsters is on.</summary>
 	static void Battle()
 	{
-		for(int i = 0; i < 3000 && !(GameManager.battleMode && Play.Game.currentEncounter != null && !Play.Game.currentEncounter.IsEliminated()); i++)
-			Host.Frame();
-		Assert.True(GameManager.battleMode);
+		Assert.True(Play.WaitFor(() => GameManager.battleMode && Play.Game.currentEncounter != null && !Play.Game.currentEncounter.IsEliminated(), 100));
 	}
 
 	/// <summary>Taps a skill button and lets the cut-in play out and the skill land.</summary>
@@ -211,8 +209,7 @@ public class PartyTests
 		Assert.Contains("CMBTutorial(Clone)/messageLabel: Tap the monsters to attack them!", Play.Screen);
 		Play.Wait(1.5f);
 		Assert.DoesNotContain("CMBTutorial", Play.Screen);
-		for(int i = 0; i < 600 && GameManager.battleMode; i++)
-			Host.Frame();
+		Play.WaitFor(() => !GameManager.battleMode, 20);
 		Assert.Contains("CMBTutorial(Clone)/messageLabel: Tap outside battle to heal.", Play.Screen);
 		Play.Game.playerManager.AddBoost(MathUtil.GetHeroBoostCost(novisse));
 		Assert.Contains("CMBTutorial(Clone)/messageLabel: Boost a hero to make it stronger.", Play.Screen);

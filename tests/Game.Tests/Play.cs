@@ -71,6 +71,14 @@ public static class Play
 
 	public static void Wait(float seconds) { Host.Run(seconds); }
 
+	/// <summary>Runs frames until done or the seconds have passed; tells whether it is done.</summary>
+	public static bool WaitFor(Func<bool> done, float seconds)
+	{
+		for(float t = 0; t < seconds && !done(); t += Host.FrameTime)
+			Host.Frame();
+		return done();
+	}
+
 	public static string Screen { get { return Host.Dump(); } }
 
 	/// <summary>Caught exceptions and logged errors so far (the engine logs them and goes on, as Unity does).</summary>

@@ -80,8 +80,7 @@ public class SaveTests
 			Game.partyManager.AddMember(i);
 		Play.Tap("Pin M1");
 		Play.Tap("startButton");
-		for(int i = 0; i < 9000 && !Game.currentMission.IsComplete(); i++)
-			Host.Frame();
+		Assert.True(Play.WaitFor(() => Game.currentMission.IsComplete(), 300));
 		Play.Wait(3);
 		Assert.Contains("titleLabel: Mission Complete", Play.Screen);
 		Host.Quit();
