@@ -79,7 +79,8 @@ public class SaveManager : Singleton<SaveManager> {
             writer.Write(missions[i].canRaid, "Raid_canRaid" + i);
         }
 
-        List<Raid> raids = Singleton<RaidManager>.Instance.raids;
+        List<Raid> raids = new List<Raid>(Singleton<RaidManager>.Instance.raids);
+        raids.AddRange(Singleton<RaidManager>.Instance.completedRaids);
         if (raids.Count == 0) return;
 
         writer.Write(raids.Count, "Raid_count");
@@ -100,6 +101,7 @@ public class SaveManager : Singleton<SaveManager> {
         if (!Constants.SAVE_ENABLED || !HasTempData()) return;
 
         Singleton<RaidManager>.Instance.raids.Clear();
+        Singleton<RaidManager>.Instance.completedRaids.Clear();
         using (var reader = this.GetDataReader()) {
 
             if (!reader.TagExists("Raid_missionCount")) return;
@@ -136,8 +138,12 @@ public class SaveManager : Singleton<SaveManager> {
                 float time = 0;
                 this.ReadData(reader, "Raid" + i + "_raidTime", ref time);
 
-                if (time == 0)
+                if (time == 0) {
                     mission.raidTimer = null;
+                    List<Raid> raids = Singleton<RaidManager>.Instance.raids;
+                    Singleton<RaidManager>.Instance.completedRaids.Add(raids[raids.Count - 1]);
+                    raids.RemoveAt(raids.Count - 1);
+                }
                 else
                     mission.raidTimer.AddTime(time);
 

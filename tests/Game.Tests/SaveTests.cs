@@ -227,7 +227,7 @@ public class SaveTests
 	}
 
 	[Fact]
-	public void AnotherDeviceAsksToSynchNoConnectionBringsBackTheMapAndALoadKeepsOneCopyOfEachRaid()
+	public void AnotherDeviceAsksToSynchNoConnectionBringsBackTheMapAndALoadKeepsOneCopyOfEachRaidAndAFinishedOneUntilItsPin()
 	{
 		Play.NewGame("phone");
 		Player.AddResource("Gold", 5);
@@ -267,8 +267,11 @@ public class SaveTests
 		Host.Quit();
 		Play.Restart("tablet");
 		Later(M1.raidTimer.GetRemainingTime() + 1);
+		Host.Quit();
+		Play.Restart("tablet");
 		Play.Tap("Pin M1");
 		Assert.Contains("RewardsPanel(Clone)/titleLabel: Mission Complete", Play.Screen);
+		Assert.Equal(55, Player.GetResourceCount("Gold"));
 		Assert.Empty(RaidManager.Instance.raids);
 		Play.NoErrors();
 	}
