@@ -77,7 +77,7 @@ public class HeroTests
 		NewGame();
 		Play.Give("RUNE_STEROPES", 14);
 		Tap("summonButton");
-		Tap("grid/tributeEntry(Clone)/button");
+		Tap("grid/tributeEntry(Clone)[3]/button");
 		Assert.DoesNotContain("CrystalPanel", Play.Screen);
 
 		Play.Give("RUNE_HOPPING_CROW", 4);
