@@ -138,14 +138,10 @@ public class SaveManager : Singleton<SaveManager> {
                 float time = 0;
                 this.ReadData(reader, "Raid" + i + "_raidTime", ref time);
 
-                if (time == 0) {
-                    mission.raidTimer = null;
-                    List<Raid> raids = Singleton<RaidManager>.Instance.raids;
-                    Singleton<RaidManager>.Instance.completedRaids.Add(raids[raids.Count - 1]);
-                    raids.RemoveAt(raids.Count - 1);
-                }
-                else
-                    mission.raidTimer.AddTime(time);
+                // A finished raid (time 0) has its timer run out, so RaidManager moves it to completedRaids.
+                if (time == 0)
+                    time = mission.raidTimer.GetDuration();
+                mission.raidTimer.AddTime(time);
 
             }
         }
