@@ -39,6 +39,15 @@ public static class Scenes
 			for(int i = 0; i < v.partyButtons.Count; i++)
 				v.partyButtonLabels[i].transform.parent = v.partyButtons[i].transform;
 		});
+		// Each item action pane holds its own labels and buttons: hiding the pane hides them.
+		Host.Configure<ItemPanel>(p =>
+		{
+			void Under(GameObject pane, params Component[] parts) { foreach(var c in parts) c.transform.parent = pane.transform; }
+			Under(p.expandPane, p.expandNameLabel, p.expandDescLabel, p.expandButton.transform);
+			Under(p.conPane, p.conUseButton.transform, p.conBreakButton.transform, p.conIcon, p.conNameLabel, p.conDescLabel);
+			Under(p.artPane, p.artUpgradeButton.transform, p.artBreakButton.transform, p.artIcon, p.artNameLabel, p.artDescLabel);
+			Under(p.equipPane, p.equipNameLabel, p.equipDescLabel);
+		});
 		// The level-up row template sits in the table that its clones join and RefreshEntries walks.
 		Host.Configure<LevelUpPanel>(p => p.entries[0].transform.parent = p.heroTable.transform);
 		PoolManager.onPrefabCreated = (pool, prefab) =>
