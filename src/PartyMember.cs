@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// A hero of the roster. Base values come from the PartyMembers file; ResolveStatUpgrade turns them
-/// into maxHp, dps, tapDamage and the boost cost. viewReference is the HeroSprite slot, -1 while
+/// into maxHp, dps and tapDamage. viewReference is the HeroSprite slot, -1 while
 /// the hero is not shown.
 /// </summary>
 public class PartyMember
@@ -23,7 +23,8 @@ public class PartyMember
 	public int maxLevel;
 	public float levelExp;
 	public int boost;
-	public float boostExp;
+	// The price of the next boost, read with the boost reduction as it stands.
+	public float boostExp { get { return MathUtil.GetHeroBoostCost(this); } }
 
 	public float baseHp;
 	public float baseDps;
@@ -65,7 +66,6 @@ public class PartyMember
 		maxHp = MathUtil.GetHeroHP(this) + MathUtil.addHp;
 		dps = MathUtil.GetHeroDps(this);
 		tapDamage = MathUtil.GetHeroTapDamage(this);
-		boostExp = MathUtil.GetHeroBoostCost(this);
 
 		foreach (Equipment equipment in equipments) {
 			if (equipment != null)

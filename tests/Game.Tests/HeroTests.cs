@@ -212,6 +212,7 @@ public class HeroTests
 			Tap("artifactsButton");
 			Tap("ArtifactsPanel(Clone)/entries0/upgradeButton");
 			Assert.Equal(1, heart.level);
+			Play.Give("ARTIFACT_MANA_BURN");
 			Host.Quit();
 			ClearBonuses();
 			Play.Restart();
@@ -219,6 +220,9 @@ public class HeroTests
 			Assert.Equal(1, heart.level);
 			Assert.InRange(heart.addHp, 5 * 0.75f * 1.5f, 5 * 1.25f * 1.01f * 1.5f);
 			Assert.Equal(20 + heart.addHp, Party.memberBench.Single().maxHp, 3);
+			// A hero loaded before the artifacts still pays the boost cost less the reduction.
+			float reduction = Pm.artifacts.OfType<ReduceBoostArtifact>().Single().reduction;
+			Assert.Equal(40 - reduction, Party.memberBench.Single().boostExp, 3);
 			Play.NoErrors();
 		}
 		finally { ClearBonuses(); }
