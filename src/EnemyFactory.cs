@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System;
 using CsvHandler;
@@ -188,7 +189,7 @@ public class EnemyFactory : Singleton<EnemyFactory> {
 			for(int i=2; i<row.Count; i+=3) {
 				newStage.enemies.Add( reader.ReadColWithCheck((string)row[i], "enemy", inputFileRow));
 				newStage.chances.Add( int.Parse( reader.ReadColWithCheck((string)row[i+1], "chance", inputFileRow) ) );
-				newStage.hpPercentage.Add( float.Parse( reader.ReadColWithCheck((string)row[i+2], "hpPercentage", inputFileRow) ) );
+				newStage.hpPercentage.Add( float.Parse( reader.ReadColWithCheck((string)row[i+2], "hpPercentage", inputFileRow), CultureInfo.InvariantCulture ) );
 			}
 
 			// Add the element to the list
@@ -333,13 +334,13 @@ public class EnemyFactory : Singleton<EnemyFactory> {
 			// Get all the values
 			mission.id = id;
 			mission.name = id;
-            mission.tier = float.Parse( reader.ReadColWithCheck((string)row[1], "tier", inputFileRow) );
-			float cooldown = float.Parse( reader.ReadColWithCheck((string)row[2], "cooldownTime", inputFileRow) );
+            mission.tier = float.Parse( reader.ReadColWithCheck((string)row[1], "tier", inputFileRow), CultureInfo.InvariantCulture );
+			float cooldown = float.Parse( reader.ReadColWithCheck((string)row[2], "cooldownTime", inputFileRow), CultureInfo.InvariantCulture );
             // The cooldown column is in hours and is stored in seconds. For example, 1.5 becomes
             // (int)90 * 60 = 5400. The minutes are truncated before the second multiply, so 0.01
             // gives 0.
             mission.cooldownTime = (int)(cooldown * 60) * (60);
-			mission.energyReq = float.Parse( reader.ReadColWithCheck((string)row[3], "energyReq", inputFileRow) );
+			mission.energyReq = float.Parse( reader.ReadColWithCheck((string)row[3], "energyReq", inputFileRow), CultureInfo.InvariantCulture );
             // missionKey is read without ReadColWithCheck because it may be left blank. A blank
             // key means the mission starts unlocked.
             mission.missionKey = ((string)row[4]).Trim();
@@ -349,8 +350,8 @@ public class EnemyFactory : Singleton<EnemyFactory> {
 
 				// Get the resource name and count
 				string resourceName = reader.ReadColWithCheck ((string)row [i], "resource name", inputFileRow);
-				float resourceCount = float.Parse (reader.ReadColWithCheck ((string)row [i + 1], "resource count", inputFileRow));
-				float resourceChance = float.Parse (reader.ReadColWithCheck ((string)row [i + 2], "resource chance", inputFileRow));
+				float resourceCount = float.Parse (reader.ReadColWithCheck ((string)row [i + 1], "resource count", inputFileRow), CultureInfo.InvariantCulture);
+				float resourceChance = float.Parse (reader.ReadColWithCheck ((string)row [i + 2], "resource chance", inputFileRow), CultureInfo.InvariantCulture);
 
 				// A chance of exactly 0 means a guaranteed resource, and duplicate names are
 				// summed. Any other chance makes a separate loot entry, and duplicate loot entries
@@ -437,7 +438,7 @@ public class EnemyFactory : Singleton<EnemyFactory> {
 			// Get all the stages
 			mission.stages.Add( reader.ReadColWithCheck((string)row[1], "stage", inputFileRow));
 			mission.encounterCounts.Add( int.Parse( reader.ReadColWithCheck((string)row[2], "encounterCount", inputFileRow) ) );
-            mission.levelGains.Add(float.Parse(reader.ReadColWithCheck((string)row[3], "levelGain", inputFileRow)));
+            mission.levelGains.Add(float.Parse(reader.ReadColWithCheck((string)row[3], "levelGain", inputFileRow), CultureInfo.InvariantCulture));
             BossEncounter bossType = (BossEncounter)Enum.Parse(typeof(BossEncounter), reader.ReadColWithCheck((string)row[4], "bossType", inputFileRow));
             // Only the boss multiplier is kept, not the BossEncounter value. An unknown enum name
             // makes Enum.Parse throw.

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Holds the item templates and hands out copies, so changes to a returned item do not reach the
@@ -68,14 +69,14 @@ public class ItemFactory : Singleton<ItemFactory>
             equipment.spriteName = reader.ReadColWithCheck((string) row[2], "icon", descSpecifier);
             equipment.equipType = reader.ReadColWithCheck((string) row[3], "equipType", descSpecifier);
             // float.Parse throws on a non-numeric tier and stops the whole load.
-            equipment.tier = float.Parse(reader.ReadColWithCheck((string) row[4], "tier", descSpecifier));
+            equipment.tier = float.Parse(reader.ReadColWithCheck((string) row[4], "tier", descSpecifier), CultureInfo.InvariantCulture);
             equipment.bonus = new Dictionary<string, float>();
 
             // An odd number of bonus columns makes row[i + 1] read past the end of the row.
             for (int i = 5; i < row.Count; i=i+2)
             {
                 string bonusName = reader.ReadColWithCheck((string) row[i], "bonus name", descSpecifier);
-                float bonusValue = float.Parse(reader.ReadColWithCheck((string) row[i + 1], "bonus name", descSpecifier));
+                float bonusValue = float.Parse(reader.ReadColWithCheck((string) row[i + 1], "bonus name", descSpecifier), CultureInfo.InvariantCulture);
                 // A bonus name repeated in one row makes Dictionary.Add throw.
                 equipment.bonus.Add(bonusName, bonusValue);
             }
@@ -176,7 +177,6 @@ public class ItemFactory : Singleton<ItemFactory>
         
         ResourceArtifact wealthGlyph = new ResourceArtifact("ARTIFACT_WEALTH_GLYPH");
         wealthGlyph.resourcName = "Gold";
-        // A multiplier of 0.5 is floored to 0 when resolved, so this artifact adds no gold.
         wealthGlyph.resourceMultiplier = 0.5f;
         wealthGlyph.spriteName = "ArtifactHand1";
         artifacts.Add("ARTIFACT_WEALTH_GLYPH", wealthGlyph);

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using CsvHandler;
 using System.Linq;
 
@@ -51,11 +52,11 @@ public class PartyFactory : Singleton<PartyFactory> {
 				member.activeSkill = Singleton<SkillFactory>.Instance.GetActiveSkill(inStream.ReadColWithCheck((string)partyMemberRow[5],"skill",rowPrefix));
 				member.level = int.Parse(inStream.ReadColWithCheck((string)partyMemberRow[6],"level",rowPrefix));
 				member.maxLevel = int.Parse(inStream.ReadColWithCheck((string)partyMemberRow[7],"maxLevel",rowPrefix));
-				member.baseBoostExp = float.Parse(inStream.ReadColWithCheck((string)partyMemberRow[8],"baseBoost",rowPrefix));
-				member.baseHp = float.Parse(inStream.ReadColWithCheck((string)partyMemberRow[9],"baseHp",rowPrefix));
-				member.baseDps = float.Parse(inStream.ReadColWithCheck((string)partyMemberRow[10],"baseDps",rowPrefix));
-				member.baseTapDamage = float.Parse(inStream.ReadColWithCheck((string)partyMemberRow[11],"baseTapDamage",rowPrefix));
-				member.attackSpeed = float.Parse(inStream.ReadColWithCheck((string)partyMemberRow[12],"attackSpeed",rowPrefix));
+				member.baseBoostExp = float.Parse(inStream.ReadColWithCheck((string)partyMemberRow[8],"baseBoost",rowPrefix), CultureInfo.InvariantCulture);
+				member.baseHp = float.Parse(inStream.ReadColWithCheck((string)partyMemberRow[9],"baseHp",rowPrefix), CultureInfo.InvariantCulture);
+				member.baseDps = float.Parse(inStream.ReadColWithCheck((string)partyMemberRow[10],"baseDps",rowPrefix), CultureInfo.InvariantCulture);
+				member.baseTapDamage = float.Parse(inStream.ReadColWithCheck((string)partyMemberRow[11],"baseTapDamage",rowPrefix), CultureInfo.InvariantCulture);
+				member.attackSpeed = float.Parse(inStream.ReadColWithCheck((string)partyMemberRow[12],"attackSpeed",rowPrefix), CultureInfo.InvariantCulture);
 				// Column 13 is read without the check helper and must be present.
 				member.evolution = ((string)partyMemberRow[13]).Trim();
 
@@ -64,7 +65,7 @@ public class PartyFactory : Singleton<PartyFactory> {
 				for(int i=14; i<partyMemberRow.Count; i+=2)
 				{
 					string equipType = inStream.ReadColWithCheck((string)partyMemberRow[i],"equipType",rowPrefix);
-					float equipTier = float.Parse(inStream.ReadColWithCheck((string)partyMemberRow[i+1],"equipTier",rowPrefix));
+					float equipTier = float.Parse(inStream.ReadColWithCheck((string)partyMemberRow[i+1],"equipTier",rowPrefix), CultureInfo.InvariantCulture);
 					member.equipmentSlots.Add(new KeyValuePair<string, float>(equipType, equipTier));
 				}
 				
@@ -145,8 +146,7 @@ public class PartyFactory : Singleton<PartyFactory> {
 	{
 		//Use levels
 		List<PartyMember> filteredMembers = null;
-		// Summon cost picks a level band; any other cost leaves the list null and the index lookup
-		// throws.
+		// Summon cost picks a level band: 1 the lowest, 1000 the middle, any other cost the highest.
 		if(summonCost == 1)
 		{
 			filteredMembers = members.Where(x=>(x.level >= 1 && x.level <= 2)).ToList<PartyMember>();
@@ -155,7 +155,7 @@ public class PartyFactory : Singleton<PartyFactory> {
 		{
 			filteredMembers = members.Where(x=>(x.level >= 3 && x.level <= 5)).ToList<PartyMember>();
 		}
-		else if(summonCost == 1000)
+		else
 		{
 			filteredMembers = members.Where(x=>(x.level >= 6 && x.level <= 10)).ToList<PartyMember>();
 		}

@@ -26,6 +26,7 @@ public class PasswordGenerator
 			
 			pass += chars[buffer[0] % chars.Length];
 		}
+		rng.Dispose();
 		
 		return pass;
 	}

@@ -16,17 +16,17 @@ public class ResourceArtifact: Artifact
 
     public void RevertEffect()
     {
-        // Must pass the same floored amount that resolve added, or the multiplier is left changed.
-        GameManager.Instance.playerManager.RemoveResourceMultiplier("Gold", Mathf.Floor(resourceMultiplier));
+        // Must pass the same amount that resolve added, or the multiplier is left changed.
+        GameManager.Instance.playerManager.RemoveResourceMultiplier("Gold", resourceMultiplier);
     }
 
     public void ResolveEffect()
     {
-        // The description shows the unfloored multiplier as a percentage, e.g. 0.5 shows "50".
+        // The description shows the multiplier as a percentage, e.g. 0.5 shows "50".
         description = StringsFactory.Instance.GetString(id + "_DESC", new string[] { ( (int) (resourceMultiplier * 100)).ToString() });
         
-        // Mathf.Floor drops the fraction, so a multiplier of 0.5 adds 0 and 1.5 adds 1.
-        GameManager.Instance.playerManager.AddResourceMultiplier("Gold", Mathf.Floor(resourceMultiplier));
+        // A multiplier of 0.5 gives half as much gold again.
+        GameManager.Instance.playerManager.AddResourceMultiplier("Gold", resourceMultiplier);
     }
 
     public override void UpdateValues()

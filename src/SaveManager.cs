@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 public class SaveManager : Singleton<SaveManager> {
@@ -820,7 +821,7 @@ public class SaveManager : Singleton<SaveManager> {
     public IEnumerator RegisterOnServer(bool discrete) {
         CustomLogger.LogSave("Register on Server");
 
-        string url = "http://saves.example/incrpg/register.php";
+        string url = "https://saves.example/incrpg/register.php";
         WWWForm form = new WWWForm();
         form.AddField("name", Singleton<GameManager>.Instance.userName);
         form.AddField("deviceId", SystemInfo.deviceUniqueIdentifier);
@@ -837,7 +838,7 @@ public class SaveManager : Singleton<SaveManager> {
                 string[] results = www.text.Split(',');
                 if (!this.logged) {
                     this.logged = true;
-                    this.logTime = float.Parse(results[0].Replace("Log Time: ", string.Empty)) - Singleton<GameManager>.Instance.playerManager.inGameTime;
+                    this.logTime = float.Parse(results[0].Replace("Log Time: ", string.Empty), CultureInfo.InvariantCulture) - Singleton<GameManager>.Instance.playerManager.inGameTime;
                     this.AddOfflineExp();
                     this.LoadMissionCooldown();
                     this.LoadSkillStatus();
@@ -886,9 +887,9 @@ public class SaveManager : Singleton<SaveManager> {
             yield break;
         }
 
-        string url = "http://saves.example/incrpg/ES2.php";
-        url += "?webfilename=player_server.sav&webusername=" + Singleton<GameManager>.Instance.userName + "&webpassword=" + Singleton<GameManager>.Instance.password;
-        ES2Web web = new ES2Web(url + "&tag=data_" + Singleton<GameManager>.Instance.userName);
+        string url = "https://saves.example/incrpg/ES2.php";
+        url += "?webfilename=player_server.sav&webusername=" + Uri.EscapeDataString(Singleton<GameManager>.Instance.userName) + "&webpassword=" + Uri.EscapeDataString(Singleton<GameManager>.Instance.password);
+        ES2Web web = new ES2Web(url + "&tag=" + Uri.EscapeDataString("data_" + Singleton<GameManager>.Instance.userName));
         if (this.IsWeb()) {
             yield return this.StartCoroutine(web.UploadRaw(this.rawSaveData));
         } else {
@@ -919,9 +920,9 @@ public class SaveManager : Singleton<SaveManager> {
 
         string dest = this.GetSaveDir() + SaveManager.SERVER_FILE;
         
-        string url = "http://saves.example/incrpg/ES2.php";
-        url += "?webfilename=player_server.sav&webusername=" + Singleton<GameManager>.Instance.userName + "&webpassword=" + Singleton<GameManager>.Instance.password;
-        ES2Web web = new ES2Web(url + "&tag=data_" + Singleton<GameManager>.Instance.userName);
+        string url = "https://saves.example/incrpg/ES2.php";
+        url += "?webfilename=player_server.sav&webusername=" + Uri.EscapeDataString(Singleton<GameManager>.Instance.userName) + "&webpassword=" + Uri.EscapeDataString(Singleton<GameManager>.Instance.password);
+        ES2Web web = new ES2Web(url + "&tag=" + Uri.EscapeDataString("data_" + Singleton<GameManager>.Instance.userName));
 
         yield return this.StartCoroutine(web.Download());
 

@@ -22,10 +22,10 @@ namespace CsvHandler
 			
 			int colCount = 0;
 			int pos = 0;
-			while(pos < row.LineText.Length)
+			while(pos <= row.LineText.Length)
 			{
 				string value;
-				if (row.LineText[pos] == '"') // value is quoted
+				if (pos < row.LineText.Length && row.LineText[pos] == '"') // value is quoted
 				{
 					pos++;
 					int start = pos;
@@ -63,10 +63,9 @@ namespace CsvHandler
 				{
 					pos++;
 				}
-				if(pos < row.LineText.Length)
-				{
-					pos++;
-				}
+				// Steps over the comma, or past the end when there is none, so a line ending in a
+				// comma still reads its empty last field.
+				pos++;
 			}
 			while (row.Count > colCount)
 				row.RemoveAt(colCount);

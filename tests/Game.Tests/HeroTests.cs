@@ -207,7 +207,8 @@ public class HeroTests
 			Play.Give("ARTIFACT_WEALTH_GLYPH");
 			ResourceArtifact wealth = (ResourceArtifact)Pm.artifacts.Last();
 			Pm.AddResource("Gold", 100);
-			Assert.Equal(100 * (1 + UnityEngine.Mathf.Floor(wealth.resourceMultiplier)), Pm.GetResourceCount("Gold"), 2);
+			Assert.InRange(wealth.resourceMultiplier, 0.5f * 0.75f, 0.5f * 1.25f * 1.01f);
+			Assert.Equal(100 * (1 + wealth.resourceMultiplier), Pm.GetResourceCount("Gold"), 2);
 
 			Tap("artifactsButton");
 			Tap("ArtifactsPanel(Clone)/entries0/upgradeButton");

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using StandIn;
 using UnityEngine;
@@ -28,6 +29,26 @@ public class StartTests
 		Assert.Contains("MissionsPanel", Play.Screen);
 		Assert.Contains("descriptionLabel: Clear the forest road.", Play.Screen);
 		Assert.Contains("energyLabel: 5", Play.Screen);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void CsvRowsKeepAnEmptyLastFieldAndDecimalsReadTheSameWhereACommaIsTheDecimalSeparator()
+	{
+		var row = new CsvHandler.CsvRow();
+		Assert.True(new CsvHandler.CsvAssetReader("a,,\n").ReadRow(row));
+		Assert.Equal(new object[] { "a", "", "" }, row.ToArray());
+
+		var culture = CultureInfo.CurrentCulture;
+		var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo.CurrentCulture = comma;
+		try { Play.NewGame(); }
+		finally { CultureInfo.CurrentCulture = culture; }
+		Assert.Equal(0.3f, EnemyFactory.Instance.stages[0].hpPercentage[0]);
+		Assert.Equal(2.5f, PartyFactory.Instance.GetPartyMember("Novisse").attackSpeed);
+		Assert.Equal(0.5f, ((Equipment)ItemFactory.Instance.GetItem("EQUIP_RING")).bonus["Tap"]);
 		Play.NoErrors();
 	}
 
