@@ -54,9 +54,9 @@ public class EnemyGroup {
 
 	public float GetCollectiveHp() {
 		float collectve = 0;
-		// The sum starts at current, so already-passed enemies are left out. If current is -1,
-		// indexing enemies[-1] throws, so PrepareCombat alone is not enough here.
-		for (int i = current; i < enemies.Count; i++) {
+		// The sum starts at current, so already-passed enemies are left out; with no enemy picked
+		// (current is -1) it starts at the first.
+		for (int i = Math.Max(current, 0); i < enemies.Count; i++) {
 			collectve += enemies [i].hp;
 		}
 		return collectve;
@@ -99,9 +99,8 @@ public class EnemyGroup {
 		}
 		Debug.Log ("Apply Deduction: " + percentage.ToString ());
 		foreach (Enemy enemy in enemies) {
-			// The damage is hp * (1 - percentage), which leaves hp * percentage alive if
-			// ApplyDamage subtracts. For example, 200 hp with 0.25 takes 150 damage.
-			enemy.ApplyDamage (enemy.hp * (1 - percentage));
+			// The damage is hp * percentage. For example, 200 hp with 0.25 takes 50 damage.
+			enemy.ApplyDamage (enemy.hp * percentage);
 		}
 	}
 }

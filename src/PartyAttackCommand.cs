@@ -109,18 +109,18 @@ public class PartyAttackCommand : TimedCommand {
 	}
 	
 	public void AttackRoutine() {
+		// The Complete handler is removed first, so an attack that finds no enemy does not stay
+		// subscribed and run again on a later completion.
+		HeroSprite heroSprite = gm.viewManager.partyView.members[partyMember.viewReference];
+		if (heroSprite.attackTime == 0.0f)
+			heroSprite.spineAnim.state.Complete -= DummyAttackRoutine;
+
 		if (gm.currentEncounter == null)
 			return;
 
 		target = gm.currentEncounter.GetRandomEnemy();
-		// When no enemy is found, the method returns before the Complete handler is removed, so it
-		// stays subscribed and runs again on the next completion.
 		if (target == null)
 			return;
-		
-		HeroSprite heroSprite = gm.viewManager.partyView.members[partyMember.viewReference];
-		if (heroSprite.attackTime == 0.0f)
-			heroSprite.spineAnim.state.Complete -= DummyAttackRoutine;
 
 		MonsterSprite monsterSprite = gm.viewManager.monsterView.monsters[target.viewReference];
 		string effectName = !string.IsNullOrEmpty(heroSprite.attackEffect) && PoolManager.Pools["Effects"].prefabs.ContainsKey(heroSprite.attackEffect)

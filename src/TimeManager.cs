@@ -95,9 +95,10 @@ public class TimeManager : Singleton<TimeManager>
 		if(timeLock && !force)
 			return;
 
-		if(force)
+		// A killed change never completes, so the lock it took is released here.
+		if(force && DOTween.Kill("SpeedChange") > 0)
 		{
-			DOTween.Kill("SpeedChange");
+			timeLock = false;
 		}
 		
 		// A zero duration sets the speed at once and does not take the lock.

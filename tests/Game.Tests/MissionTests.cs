@@ -234,7 +234,7 @@ public class MissionTests
 	}
 
 	[Fact]
-	public void WeaknessPrayedOnTheMapHalvesEachMissionItLastsIntoAndEndsAtNoDeduction()
+	public void WeaknessPrayedOnTheMapWeakensEachMissionItLastsIntoAndEndsAtNoDeduction()
 	{
 		NewGameWithParty("Elder Novisse", "Great Wadjet", "Steropes");
 		SkillFactory.Instance.iapSkills.RemoveAll(s => !(s is IAPWeakenSkill));
@@ -250,10 +250,12 @@ public class MissionTests
 		Play.Wait(3);
 		Play.Tap("confirmButton");
 		Party.AddMember(0);
+		// A Weakness of a quarter takes a quarter of the hp.
+		((IAPWeakenSkill)Player.iapSkill).deduction = 0.25f;
 		Play.Tap("Pin M2");
 		Play.Tap("startButton");
 		Assert.True(Play.WaitFor(InBattle, 40));
-		Assert.All(Play.Game.currentEncounter.enemies, e => Assert.Equal(e.maxHp / 2, e.hp));
+		Assert.All(Play.Game.currentEncounter.enemies, e => Assert.Equal(e.maxHp * 0.75f, e.hp, 3));
 		Assert.True(Play.WaitFor(() => Player.iapSkill == null, 100));
 		Assert.Equal(0f, Play.Game.currentMission.hpDeduction);
 		Play.NoErrors();
