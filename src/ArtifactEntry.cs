@@ -38,7 +38,7 @@ public class ArtifactEntry : MonoBehaviour
     }
 
     /// <summary>
-    /// This only ever disables the button. Nothing here re-enables it once gold suffices.
+    /// The button is enabled only while the gold covers the cost.
     /// </summary>
     public void RefreshButton() 
     {
@@ -48,9 +48,6 @@ public class ArtifactEntry : MonoBehaviour
         // The balance is truncated to an int before comparing with the cost.
         int bal = (int)Singleton<GameManager>.Instance.playerManager.GetResourceCount("Gold");
         int cost = artifact.cost;
-        if (bal < cost)
-        {
-            upgradeButton.GetComponent<UIButton>().isEnabled = false;
-        }
+        upgradeButton.GetComponent<UIButton>().isEnabled = bal >= cost;
     }
 }

@@ -418,8 +418,9 @@ public class HeroGridPanel : MonoBehaviour
             pm.PrepareForCombat(member);
         }
 
-        // The grid is rebuilt because the called hero moves into the party group at the front of
-        // the list.
+        // The grid is rebuilt on its first page because the called hero moves into the party group
+        // at the front of the list, and slot 0 there shows the first hero.
+        page = 0;
         RefreshGrid();
 
         if(members.Count > 0)

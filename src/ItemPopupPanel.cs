@@ -84,6 +84,9 @@ public class ItemPopupPanel : MonoBehaviour
 			gridButtons.RemoveAt(1);
 		}
 		grid.repositionNow = true;
+
+		// Resets the highlight so a stale slot never points past the rebuilt page.
+		highlighted = 0;
 	}
 
 	public void RefreshGrid()

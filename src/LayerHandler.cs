@@ -51,9 +51,9 @@ public class LayerHandler : MonoBehaviour
 
 	void Awake()
 	{
-		// Screen-space top and bottom at mid-width, used to map a spawn height onto a depth.
-		bottom = Camera.main.ViewportToScreenPoint(new Vector3(0.5f, 0f, 0f));
-		top = Camera.main.ViewportToScreenPoint(new Vector3(0.5f, 1f, 0f));
+		// World-space top and bottom at mid-width, used to map a spawn height onto a depth.
+		bottom = Camera.main.ViewportToWorldPoint(new Vector3(0.5f, 0f, 0f));
+		top = Camera.main.ViewportToWorldPoint(new Vector3(0.5f, 1f, 0f));
 	}
 
 	/// <summary>

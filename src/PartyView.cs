@@ -373,8 +373,9 @@ public class PartyView : MonoBehaviour {
 
 	public void ClearGroupAnim(int track) {
 		playerSprite.spineAnim.state.ClearTrack(track);
+		// Members play group animations on track 0, so that is the track cleared.
 		foreach(HeroSprite hs in members)
-			hs.spineAnim.state.ClearTrack(track);
+			hs.spineAnim.state.ClearTrack(0);
 	}
 
 	public HeroSprite GetLeastHpMember() {

@@ -37,7 +37,6 @@ public class RewardsPanel: MonoBehaviour
 		gm = GameManager.Instance;
 		titleLabel.text = (string)ht["title"];
 		members = (List<PartyMember>)ht["members"];
-        NGUITools.SetActiveSelf(gm.viewManager.rightPopupPanel.baseObject, false);
 		gm.viewManager.wallpaper.SetActive(true);
 		if(ht.ContainsKey("postRoutine"))
 			postRoutine = (VoidDelegate)ht["postRoutine"];
@@ -58,6 +57,8 @@ public class RewardsPanel: MonoBehaviour
 		var resurrect = Object.FindObjectOfType<ResurrectPanel>();
 		if(resurrect != null)
 			resurrect.Close();
+		// Hidden after the revive prompt's Close, which shows it again.
+        NGUITools.SetActiveSelf(gm.viewManager.rightPopupPanel.baseObject, false);
 	}
 
 	public SkeletonAnimation chest;

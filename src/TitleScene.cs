@@ -65,9 +65,10 @@ public class TitleScene : MonoBehaviour
 	
 	IEnumerator NextStep()
 	{
-		yield return new WaitForSeconds(0f);
+		// Waits out the logo's 1.5 s fade; the scene load is chained to the end of the painting's
+		// 0.5 s fade that follows.
+		yield return new WaitForSeconds(1.5f);
 		
-		// The scene load is chained to the end of the painting's 0.5 s fade.
 		logoPainting.DOColor(Color.clear, 0.5f).OnComplete(() =>
 		{
 			StartGame();

@@ -45,6 +45,8 @@ public class TutorialHandler : Singleton<TutorialHandler> {
 		
 		// Only one prompt is shown at a time, so the current one is closed before a new one opens.
 		DestroyPrompt();
+		// The closed prompt's countdown is stopped too, so it cannot close the new prompt early.
+		StopCoroutine("Countdown");
 		triggers[key] = true;
 		routines[key]();
 	}
@@ -111,8 +113,7 @@ public class TutorialHandler : Singleton<TutorialHandler> {
 	}
 	
 	/// <summary>
-	/// An earlier countdown that is still running can close a newer prompt early, since
-	/// DestroyPrompt closes whatever prompt is current.
+	/// DestroyPrompt closes whatever prompt is current; Trigger stops an earlier countdown first.
 	/// </summary>
 	IEnumerator Countdown(float time = 5.0f) {
 		yield return new WaitForSeconds(time);

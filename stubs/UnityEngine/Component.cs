@@ -45,7 +45,12 @@ namespace UnityEngine
 		{
 			var method = Host.FindMethod(GetType(), methodName);
 			var args = method.GetParameters().Length == 0 ? null : new[] { value };
-			return Host.StartCoroutine(this, (IEnumerator)method.Invoke(this, args));
+			return Host.StartCoroutine(this, (IEnumerator)method.Invoke(this, args), methodName);
+		}
+
+		public void StopCoroutine(string methodName)
+		{
+			Host.StopCoroutine(this, methodName);
 		}
 	}
 

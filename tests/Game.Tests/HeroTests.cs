@@ -157,6 +157,17 @@ public class HeroTests
 		Assert.Contains("emptyLabel: No equipment fits this slot.", Play.Screen);
 		Assert.Equal(1, Pm.GetItemCount("EQUIP_SWORD"));
 		Assert.Null(Party.memberBench.Last().equipments[0]);
+
+		// Picked on the last slot of a full first page, then on the shorter last page.
+		Tap("closeButton");
+		Play.Give("EQUIP_SWORD+", 10);
+		Tap("equipButtons0");
+		Tap("gridButtons0(Clone)[7]");
+		Tap("nextButton");
+		Tap("gridButtons0");
+		Tap("useButton");
+		Assert.Equal("EQUIP_SWORD+", Party.memberBench.Last().equipments[0].id);
+		Assert.Equal(9, Pm.GetItemCount("EQUIP_SWORD+"));
 		Play.NoErrors();
 	}
 
@@ -213,6 +224,12 @@ public class HeroTests
 			Tap("artifactsButton");
 			Tap("ArtifactsPanel(Clone)/entries0/upgradeButton");
 			Assert.Equal(1, heart.level);
+			// Short of the heart's new cost, the entry cloned from its row still takes the cheaper glyph's upgrade.
+			Pm.UseResource("Gold", Pm.GetResourceCount("Gold"));
+			Pm.AddResource("Gold", 1);
+			Tap("artifactsButton");
+			Tap("entries0(Clone)/upgradeButton");
+			Assert.Equal(1, wealth.level);
 			Play.Give("ARTIFACT_MANA_BURN");
 			Host.Quit();
 			ClearBonuses();

@@ -90,6 +90,20 @@ public class PartyTests
 		Assert.Empty(Party.members);
 		Assert.Equal(1, crow.boost);
 		Assert.Contains("noMemLabel: No heroes in the party.", Play.Screen);
+
+		// Called from the grid's second page, the hero shows on the first page, highlighted and in the info pane.
+		foreach(string name in new[] { "Novisse", "Wadjet", "Spring Sentry", "Screaming Eagle", "Stone Raven", "Big Bear", "Ice Queen", "Ssweh the White", "Steropes" })
+			Bench(name);
+		Battle();
+		Play.Game.playerManager.AddBoost(1000);
+		Open("partyButtons0");
+		Play.Tap("nextButton");
+		Play.Tap("gridButtons0");
+		Play.Tap("addButton");
+		Play.Wait(0.6f);
+		Assert.Contains("HeroGridPanel(Clone)/pageLabel: 1 / 2", Play.Screen);
+		Assert.Contains("HeroGridPanel(Clone)/heroName: Steropes", Play.Screen);
+		Assert.Equal("Steropes", Party.members[0].name);
 		Play.NoErrors();
 	}
 

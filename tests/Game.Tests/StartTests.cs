@@ -16,7 +16,7 @@ public class StartTests
 		Play.Wait(0.3f);
 		var title = UnityEngine.Object.FindObjectOfType<TitleScene>();
 		Assert.InRange(title.logoText0.color.a, 0.1f, 0.9f);
-		Play.Wait(0.5f);
+		Play.Wait(1.8f);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<TitleScene>());
 		Assert.True(Play.Game.started);
 
