@@ -39,8 +39,8 @@ public class BuyGoldPanel : MonoBehaviour
 	public void InitBuyButton(int index, string SKU, int count) {
 		countLabels[ index].text = count.ToString();
 		goldLabels[ index].text = Singleton<StringsFactory>.Instance.GetString ("UI_GOLD");
-		UILabel joesemoe = buyButtons[index].GetComponentInChildren<UILabel>();
-		joesemoe.text = count.ToString();
+		UILabel label = buyButtons[index].GetComponentInChildren<UILabel>();
+		label.text = count.ToString();
 
 		UIEventListener listener = UIEventListener.Get(buyButtons[index]);
 		if(listener) {

@@ -23,8 +23,8 @@ public class FbConnectPanel : MonoBehaviour
 	}
 	
 	public void InitConnectButton() {
-		UILabel joesemoe = connectButton.GetComponentInChildren<UILabel>();
-		joesemoe.text = Singleton<StringsFactory>.Instance.GetString("UI_CONNECT");
+		UILabel label = connectButton.GetComponentInChildren<UILabel>();
+		label.text = Singleton<StringsFactory>.Instance.GetString("UI_CONNECT");
 		UIEventListener listener = UIEventListener.Get ( connectButton );
 		if (listener)
         {
@@ -45,8 +45,8 @@ public class FbConnectPanel : MonoBehaviour
 	}
 	
 	public void InitCancelButton() {
-		UILabel joesemoe = cancelButton.GetComponentInChildren<UILabel>();
-		joesemoe.text = Singleton<StringsFactory>.Instance.GetString("UI_CANCEL");
+		UILabel label = cancelButton.GetComponentInChildren<UILabel>();
+		label.text = Singleton<StringsFactory>.Instance.GetString("UI_CANCEL");
 		UIEventListener listener = UIEventListener.Get ( cancelButton );
 		if (listener)
         {
