@@ -674,8 +674,7 @@ public class SaveManager : Singleton<SaveManager> {
 
     public void SaveAchievements(ES2Writer writer) {
         Dictionary<string, GameAchievement> achievements = AchievementManager.Instance.achievements;
-        int count = achievements.Count;
-        writer.Write(count, "Achievement_count");
+        writer.Write(achievements.Count, "Achievement_count");
 
         int counter = 0;
         foreach (KeyValuePair<string, GameAchievement> entry in achievements) {
@@ -748,8 +747,7 @@ public class SaveManager : Singleton<SaveManager> {
         settings.Init();
         settings.encryptionPassword = "ENCRYPTION_PASSWORD"; //Change the encryption password
         settings.encrypt = true;
-        ES2Settings.EncryptionType encryptType = ES2Settings.EncryptionType.AES128;
-        settings.encryptionType = encryptType;
+        settings.encryptionType = ES2Settings.EncryptionType.AES128;
         return settings;
     }
 
@@ -861,7 +859,7 @@ public class SaveManager : Singleton<SaveManager> {
         if (!discrete || (!string.IsNullOrEmpty(servDeviceId) && servDeviceId != SystemInfo.deviceUniqueIdentifier)) {
             //Prompt user whether to synch their save file
             GameObject synchPanelPrefab = Resources.Load("Prefabs/GUI/SynchSaveDialog") as GameObject;
-            GameObject synchPanelObj = Singleton<GameManager>.Instance.viewManager.AddPanel(synchPanelPrefab, false, false);
+            Singleton<GameManager>.Instance.viewManager.AddPanel(synchPanelPrefab, false, false);
             yield break;
         }
 
