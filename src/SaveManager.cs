@@ -580,7 +580,7 @@ public class SaveManager : Singleton<SaveManager> {
                 for (int j = 0; j < m.encounterCounts[i]; j++) {
                     Debug.Log(j + " Current Stage: " + m.currentStage + " Encounter Counts: " + m.encounterCounts[i]);
                     if (overallCount == m.overallCounter) break;
-                    m.totalLevelGain += (m.levelGains[i] / (float)m.encounterCounts[i]);
+                    m.totalLevelGain += (m.levelGains[i] / m.encounterCounts[i]);
                     overallCount++;
                 }
             }
