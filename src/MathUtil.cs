@@ -25,8 +25,7 @@ public class MathUtil
 		if(level == 1) return 1.0f;
 
 		// Linear level scaling of +25% per level above 1, e.g. level 5 gives 4 * 0.25 + 1 = 2.0.
-		float plevel = ((level-1) * 0.25f)+1;
-		return plevel;
+		return ((level-1) * 0.25f)+1;
 	}
 
 	public static float PlayerBoost(int level)
@@ -34,8 +33,7 @@ public class MathUtil
 		if(level == 1) return 1.0f;
 
 		// Boost scales twice as fast as level, e.g. boost 3 gives 2 * 0.5 + 1 = 2.0.
-		float pboost = ((level-1) * 0.5f)+1;
-		return pboost;
+		return ((level-1) * 0.5f)+1;
 	}
 
 	public static float GetHeroHP(PartyMember member)
