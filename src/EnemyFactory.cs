@@ -339,7 +339,7 @@ public class EnemyFactory : Singleton<EnemyFactory> {
             // The cooldown column is in hours and is stored in seconds. For example, 1.5 becomes
             // (int)90 * 60 = 5400. The minutes are truncated before the second multiply, so 0.01
             // gives 0.
-            mission.cooldownTime = (int)(cooldown * 60) * (60);
+            mission.cooldownTime = (int)(cooldown * 60) * 60;
 			mission.energyReq = float.Parse( reader.ReadColWithCheck((string)row[3], "energyReq", inputFileRow), CultureInfo.InvariantCulture );
             // missionKey is read without ReadColWithCheck because it may be left blank. A blank
             // key means the mission starts unlocked.
