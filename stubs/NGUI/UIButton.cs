@@ -6,7 +6,7 @@ public class UIButton : UIButtonColor
 
 	public bool isEnabled
 	{
-		get { return enabled && state != State.Disabled; }
+		get { return state != State.Disabled; }
 		set { SetState(value ? State.Normal : State.Disabled, true); }
 	}
 }

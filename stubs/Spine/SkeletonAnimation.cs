@@ -125,7 +125,7 @@ namespace Spine.Unity
 			{
 				playing.RemoveWhere(a => a == null);
 				foreach(var a in new List<SkeletonAnimation>(playing))
-					if(a != null && a.enabled && a.gameObject.activeInHierarchy)
+					if(a != null && a.gameObject.activeInHierarchy)
 					{
 						// As in Unity, an exception in a handler is logged and play goes on.
 						try { a.state.Update(scaled * a.timeScale); }
