@@ -226,12 +226,10 @@ public class GameManager : Singleton<GameManager> {
 
     public void AddPendingCommand(TimedCommand command) {
         // Party attacks are dropped with no target or when the hero is benched.
-        var clearSkip = command is PartyAttackCommand && (currentEncounter == null || currentEncounter.GetNextEnemy() == null || ((PartyAttackCommand)command).partyMember.placement == HeroPlacement.BENCH);
-        if(clearSkip)
+        if(command is PartyAttackCommand && (currentEncounter == null || currentEncounter.GetNextEnemy() == null || ((PartyAttackCommand)command).partyMember.placement == HeroPlacement.BENCH))
             return;
         // Attacks from dead enemies are dropped.
-        var heroSkip = command is EnemyAttackCommand && ((EnemyAttackCommand)command).enemy.dead;
-        if(heroSkip)
+        if(command is EnemyAttackCommand && ((EnemyAttackCommand)command).enemy.dead)
             return;
         AddCommand(pendingCommands, command);
     }
