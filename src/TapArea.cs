@@ -163,8 +163,7 @@ public class TapArea : MonoBehaviour
                         return;
                     }
 
-                    bool isCrit = critical > 0 ? true : false;
-                    targSprite.PromptText(MathUtil.GetNumericString(tapDamage), "TapDamage", isCrit);
+                    targSprite.PromptText(MathUtil.GetNumericString(tapDamage), "TapDamage", critical > 0);
 
                     if (posX == 0 && posY == 0)
                     {
