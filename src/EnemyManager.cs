@@ -186,10 +186,10 @@ public class EnemyManager {
 		partyView.DisableSkillButtons ();
 
 		// Play the walking animation
-		foreach (PartyMember membersInstance in gm.partyManager.members) {
-			if (!membersInstance.dead && membersInstance.viewReference != -1) {
-				partyView.members [membersInstance.viewReference].spineAnim.state.ClearTrack (0);
-				partyView.members [membersInstance.viewReference].spineAnim.state.SetAnimation (0, "walk", true);
+		foreach (PartyMember member in gm.partyManager.members) {
+			if (!member.dead && member.viewReference != -1) {
+				partyView.members [member.viewReference].spineAnim.state.ClearTrack (0);
+				partyView.members [member.viewReference].spineAnim.state.SetAnimation (0, "walk", true);
 			}
 		}
 
