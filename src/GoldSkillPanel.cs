@@ -33,8 +33,8 @@ public class GoldSkillPanel : MonoBehaviour
     }
 	
 	public void InitPrayButton() {
-		UILabel joesemoe = prayButton.GetComponentInChildren<UILabel>();
-		joesemoe.text = Singleton<StringsFactory>.Instance.GetString("UI_PRAY");
+		UILabel label = prayButton.GetComponentInChildren<UILabel>();
+		label.text = Singleton<StringsFactory>.Instance.GetString("UI_PRAY");
         UIEventListener listener = UIEventListener.Get(prayButton);
         if (listener) {
             listener.onPress = delegate (GameObject go, bool pressed) {
@@ -64,8 +64,8 @@ public class GoldSkillPanel : MonoBehaviour
 	/// Not called from Start, so the close button is unwired unless some caller sets it up.
 	/// </summary>
 	public void InitCloseButton() {
-		UILabel joesemoe = closeButton.GetComponentInChildren<UILabel>();
-		joesemoe.text = Singleton<StringsFactory>.Instance.GetString("UI_CLOSE");
+		UILabel label = closeButton.GetComponentInChildren<UILabel>();
+		label.text = Singleton<StringsFactory>.Instance.GetString("UI_CLOSE");
 		UIEventListener listener = UIEventListener.Get ( closeButton );
 		if (listener)
         {
