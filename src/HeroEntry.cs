@@ -122,8 +122,7 @@ public class HeroEntry : MonoBehaviour
     public void RefreshStat()
     {
         tapValue.text = MathUtil.GetNumericString(member.tapDamage);
-        float battleValueTemp = member.GetCurrentDPS();
-        battleValue.text = MathUtil.GetNumericString(battleValueTemp);
+        battleValue.text = MathUtil.GetNumericString(member.GetCurrentDPS());
 
         NGUITools.SetActiveSelf(boostButton, true);
 

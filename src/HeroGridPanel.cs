@@ -440,8 +440,7 @@ public class HeroGridPanel : MonoBehaviour
     public void RefreshStat(PartyMember member)
     {
         tapValue.text = MathUtil.GetNumericString(member.tapDamage);
-        float battleValueTemp = member.GetCurrentDPS();
-        battleValue.text = MathUtil.GetNumericString(battleValueTemp);
+        battleValue.text = MathUtil.GetNumericString(member.GetCurrentDPS());
 
         if(gm.currentMission != null)
         {

@@ -78,8 +78,7 @@ public class HeroSelection : MonoBehaviour
 	{
 		tapValue.text = MathUtil.GetNumericString(member.tapDamage);
 
-		float dps = member.GetCurrentDPS();
-		battleValue.text = MathUtil.GetNumericString(dps);
+		battleValue.text = MathUtil.GetNumericString(member.GetCurrentDPS());
 
 		levelValue.text = StringsFactory.Instance.GetString("UI_LEVEL") + " " + member.level.ToString();
 		// Fraction of experience toward the next level, e.g. 50 of 200 gives 0.25.
