@@ -69,7 +69,7 @@ public class EnergyBar : MonoBehaviour {
 					Singleton<StringsFactory>.Instance.GetString("UI_MINUTES");
 		}
 		else {
-			System.TimeSpan ts = System.TimeSpan.FromSeconds((double)pm.energyTimer.GetRemainingTime());
+			System.TimeSpan ts = System.TimeSpan.FromSeconds(pm.energyTimer.GetRemainingTime());
 
 			text = Singleton<StringsFactory>.Instance.GetString("MSG_ENERGY_TOTAL") + " ";
 			
@@ -79,9 +79,9 @@ public class EnergyBar : MonoBehaviour {
 			minutes_float -= 120f - ((ts.Minutes * 60) + ts.Seconds); // reduce minutes by remaining time
 			minutes_float /= 60.0f;
 			// Splits into hours and whole minutes, e.g. 1170 s: 19.5 min gives 00:19.
-			float hours = ((float)Mathf.FloorToInt(minutes_float / 60.0f));
+			float hours = Mathf.FloorToInt(minutes_float / 60.0f);
 			minutes_float -= (hours * 60);
-			minutes_float = (float)Mathf.FloorToInt(minutes_float);
+			minutes_float = Mathf.FloorToInt(minutes_float);
 
 			if (hours < 10.0f) text += "0";
 			text += hours + ":";
