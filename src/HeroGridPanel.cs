@@ -381,7 +381,7 @@ public class HeroGridPanel : MonoBehaviour
         ViewManager vm = gm.viewManager;
 
         // Passed to the profile's confirm button so closing the profile returns to the hero panel.
-        VoidDelegate expChange = () => 
+        VoidDelegate profileClose = () => 
         {
             vm.ShowHeroPanel();
         };
@@ -396,7 +396,7 @@ public class HeroGridPanel : MonoBehaviour
         GameObject go = vm.AddPanel(panel, false, true);
         HeroProfilePanel hero = go.GetComponent<HeroProfilePanel>();
         hero.Init(member, false);
-        hero.InitConfirmButton(expChange);
+        hero.InitConfirmButton(profileClose);
 
 		// The grid panel removes itself after the profile opens.
 		GameManager.Instance.viewManager.summonButton2.GetComponent<UIButton>().isEnabled = true;
