@@ -64,13 +64,13 @@ public class LocationBar : MonoBehaviour
 		partyMarker.transform.position = left;
 		partyMarker.GetComponent<UIWidget>().depth = 41;
 
-		int temp = 0;
+		int encountersSoFar = 0;
 		for(int i = 0; i < mission.encounterCounts.Count; i ++)
 		{
-			temp += mission.encounterCounts[i];
+			encountersSoFar += mission.encounterCounts[i];
 			// Markers go at cumulative counts, e.g. counts 3,3,4 over 10 encounters put markers at
 			// 30%, 60% and 100% of the bar.
-			float xDisplace = (distance/encounterCount) * temp;
+			float xDisplace = (distance/encounterCount) * encountersSoFar;
 			Vector3 markerPos = left + new Vector3(xDisplace, 0f, 0f);
 			
 			GameObject markerPrefab = null;
