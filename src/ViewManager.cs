@@ -185,7 +185,7 @@ public class ViewManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// src holds no option window; closing the Facebook panel leaves the view as it is.
+	/// The game has no option window; closing the Facebook panel leaves the view as it is.
 	/// </summary>
 	public void ShowOptionWindow() {
 	}
