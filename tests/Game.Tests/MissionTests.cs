@@ -5,7 +5,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 2, 3 and 12: missions, battle, blessings.</summary>
+/// <summary>Missions, battle and blessings.</summary>
 public class MissionTests
 {
 	static PlayerManager Player { get { return Play.Game.playerManager; } }
